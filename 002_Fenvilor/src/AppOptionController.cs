@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System.Collections;
 using System;
+using Fenvilor.WiFi;
 
 public class AppOptionController : MonoBehaviour
 {

@@ -101,7 +101,7 @@ public class CheckInternetConnect : DownLoadState
         }
 		
 		InternetConnect.ConnectCheckState connectCheckFlag = InternetConnect.Instance.IsInternetConnect();
-		if (connectCheckFlag == InternetConnect.ConnectCheckState.DISCONNECT)
+		if (connectCheckFlag == InternetConnect.ConnectCheckState.NOTCONNECT)
 		{
 			//ロード画面閉じ
 			this.dlmanager.DownLoadFlowFinish ();

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using goDTMFAnalysis;
+using static goDTMFAnalysis;
 using Fenvilor.DTMF;
 
 public class ControlModeController : MonoBehaviour
@@ -263,7 +263,7 @@ public class ControlModeController : MonoBehaviour
 	 */
 	void CheckPlayingHour ()
 	{
-		if (PlayerData.Instance.GetPlayTimeAlert () == PlayerData.SwitchSelect.Min00) {
+		if (PlayerData.Instance.GetPlayTimeAlert () == PlayerData.SwitchSelect.OFF) {
 			return;
 		}
 

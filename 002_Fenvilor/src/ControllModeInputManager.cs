@@ -1,7 +1,5 @@
 using System;
 using Fenvilor.DTMF;
-using Fenvilor.GestureTest;
-using Fenvilor.IO;
 using Fenvilor.Udp;
 using UnityEngine;
 
@@ -182,12 +180,12 @@ public class ControllModeInputManager {
                 // sends Back only if the gear is still Back, so a gear picked during the wait
                 // wins.
                 if(currentGear == Gear.Stop) {
-                    UdpHelper.Instance.SendCmd(CmdGearBack, UdpHelper.CmdPort);
+                    UdpHelper.Instance.SendCmd(CmdGearBack, UdpHelper.DefaultPort);
                 } else {
-                    UdpHelper.Instance.SendCmd(CmdGearStop, UdpHelper.CmdPort, () => {
+                    UdpHelper.Instance.SendCmd(CmdGearStop, UdpHelper.DefaultPort, () => {
                         UdpHelper.Instance.Wait(0.5f, () => {
                             if(currentGear == Gear.Back) {
-                                UdpHelper.Instance.SendCmd(CmdGearBack, UdpHelper.CmdPort);
+                                UdpHelper.Instance.SendCmd(CmdGearBack, UdpHelper.DefaultPort);
                             }
                         });
                     });
@@ -197,19 +195,19 @@ public class ControllModeInputManager {
             case Gear.Stop:
                 // Any pending delayed Back is cancelled so it cannot fire after a newer gear.
                 UdpHelper.Instance.CancelWait();
-                UdpHelper.Instance.SendCmd(CmdGearStop, UdpHelper.CmdPort);
+                UdpHelper.Instance.SendCmd(CmdGearStop, UdpHelper.DefaultPort);
                 StartSleepCheck();
                 break;
 
             case Gear.Slow:
                 UdpHelper.Instance.CancelWait();
-                UdpHelper.Instance.SendCmd(CmdGearSlow, UdpHelper.CmdPort);
+                UdpHelper.Instance.SendCmd(CmdGearSlow, UdpHelper.DefaultPort);
                 sleepChecker.StopSleepCheck();
                 break;
 
             case Gear.Fast:
                 UdpHelper.Instance.CancelWait();
-                UdpHelper.Instance.SendCmd(CmdGearFast, UdpHelper.CmdPort);
+                UdpHelper.Instance.SendCmd(CmdGearFast, UdpHelper.DefaultPort);
                 sleepChecker.StopSleepCheck();
                 break;
         }
@@ -246,7 +244,7 @@ public class ControllModeInputManager {
         if(!isDriverCamera) {
             return;
         }
-        UdpHelper.Instance.SendCmd(CmdWhisle, UdpHelper.CmdPort);
+        UdpHelper.Instance.SendCmd(CmdWhisle, UdpHelper.DefaultPort);
 
         if(OnWhisled != null) {
             OnWhisled();

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Fenvilor.DTMF;
 using Fenvilor.Udp;
-using goDTMFAnalysis;
+using static goDTMFAnalysis;
 
 public class DTMFTestController : MonoBehaviour {
 

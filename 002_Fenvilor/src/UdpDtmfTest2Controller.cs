@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Fenvilor.DTMF;
 using Fenvilor.Udp;
-using goDTMFAnalysis;
+using static goDTMFAnalysis;
 
 public class UdpDtmfTest2Controller : MonoBehaviour {
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Framework;
-using GameObjectUtil;
 
 //
 //  列車管理

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Framework;
-using GameObjectUtil;
 using UnityEngine.UI;
 
 //

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Framework;
-using GameObjectUtil;
 
 //
 //  スポット画像制御クラス
