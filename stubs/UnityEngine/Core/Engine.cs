@@ -132,6 +132,7 @@ namespace UnityEngine
             Time.Reset();
             Resources.ClearCache();
             PlayerPrefs.Reload();
+            AndroidStandIns.UnityPlayer.Reset();
             s_LastFrame = DateTime.Now;
         }
 
