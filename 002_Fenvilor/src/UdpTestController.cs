@@ -41,7 +41,7 @@ public class UdpTestController : MonoBehaviour
         sender1 = new UdpClient(13398);
         Thread _sender = new Thread(() =>
         {
-            var endPoint = new IPEndPoint(IPAddress.Parse("192.168.123.1"), 30864);
+            var endPoint = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("FENVILOR_TRAIN_HOST") ?? "192.168.123.1"), 30864);
             //transfer start
             byte[] sstart = new byte[] { 0x42, 0x76 };
             try

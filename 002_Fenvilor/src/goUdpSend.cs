@@ -60,7 +60,7 @@ public class goUdpSend : Framework.goBehaviourBase
     public const byte SNXAPP_CMD_CUSTOMER4 = 0x74;
     public const byte SNXAPP_CMD_CUSTOMER5 = 0x75;
 
-    private const string Host = "192.168.123.1";
+    private static string Host { get { return Environment.GetEnvironmentVariable("FENVILOR_TRAIN_HOST") ?? "192.168.123.1"; } }
     private const int LocalPort = 30863;
     Thread thread;
     Queue<CommandInfo> commands;

@@ -23,6 +23,8 @@ namespace Devices
         public string Host { get; private set; }
         public string Ssid { get; set; }
         public string FramesFolder { get; private set; }
+        /// <summary>Raised for each command received: the command byte and the port it came on.</summary>
+        public event Action<byte, int> Received;
 
         readonly object sync = new object();
         readonly List<Socket> sockets = new List<Socket>();
@@ -137,6 +139,8 @@ namespace Devices
                 if (length < 2 || buffer[0] != 0x42) continue;
                 byte cmd = buffer[1];
                 Console.WriteLine("train: {0} (0x{1:X2}) on {2}", CommandName(cmd), cmd, port);
+                var received = Received;
+                if (received != null) received(cmd, port);
                 var from = (IPEndPoint)sender;
                 if (cmd == 0x76) StartStreaming(from.Address);
                 else if (cmd == 0x77) lock (sync) streamTarget = null;

@@ -1,0 +1,71 @@
+// The train-link scenes: UdpTest (UdpTestController) and Driving (goDrivingScene), with the prefabs
+// they load: Prefabs/UdpHelper, Driving/MainCamera, Canvas/bg_Canvas and Canvas/cockpit_Canvas.
+using System;
+using Fenvilor.Udp;
+using UnityEngine;
+using UnityEngine.UI;
+using static Fenvilor.Example.Layout;
+
+namespace Fenvilor.Example.Layouts
+{
+    public class UdpScenes : ILayout
+    {
+        public void Register()
+        {
+            Engine.RegisterScene("UdpTest", UdpTest);
+            Engine.RegisterScene("Driving", () => Node("DrivingScene").AddComponent<goDrivingScene>());
+            Engine.RegisterPrefab("Prefabs/UdpHelper", () =>
+            {
+                GameObject go = Node("UdpHelper");
+                Set(go.AddComponent<UdpHelper>(), "jpgHeader", Resources.Load<TextAsset>("Jasc_CF35_Header"));
+                return go;
+            });
+            Engine.RegisterPrefab("Driving/MainCamera", () =>
+            {
+                GameObject go = Node("MainCamera");
+                go.tag = "MainCamera";
+                go.AddComponent<Camera>();
+                return go;
+            });
+            Engine.RegisterPrefab("Canvas/bg_Canvas", BgCanvas);
+            Engine.RegisterPrefab("Canvas/cockpit_Canvas", CockpitCanvas);
+        }
+
+        static void UdpTest()
+        {
+            GameObject canvas = Canvas("Canvas");
+            Transform c = canvas.transform;
+            var controller = canvas.AddComponent<UdpTestController>();
+            Set(controller, "image", Node("Image", c).AddComponent<RawImage>());
+            Button("CameraA", c, controller.OnClickCameraA, "Camera A");
+            Button("CameraB", c, controller.OnClickCameraB, "Camera B");
+            Button("Start", c, controller.OnClickStart, "Start");
+            Button("Stop", c, controller.OnClickStop, "Stop");
+        }
+
+        /// <summary>The camera picture (a sprite whose texture takes each frame) and the snow layer over it.</summary>
+        static GameObject BgCanvas()
+        {
+            GameObject root = Canvas("bg_Canvas");
+            var texture = new Texture2D(2, 2) { name = "bg" };
+            Image bg = Image("bg_image", root.transform);
+            bg.sprite = Sprite.Create(texture, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
+            bg.material = new Material(Shader.Find("UI/Default")) { name = "bgMaterial" };
+            Image("eft_image", root.transform).material = new Material(Shader.Find("UI/Default")) { name = "eftMaterial" };
+            return root;
+        }
+
+        /// <summary>One child per goUICockpitIndicator.eUIObject; the indicator wires the buttons itself.</summary>
+        static GameObject CockpitCanvas()
+        {
+            GameObject root = Canvas("cockpit_Canvas");
+            foreach (string name in Enum.GetNames(typeof(goUICockpitIndicator.eUIObject)))
+            {
+                if (name.EndsWith("_button")) Button(name, root.transform, null);
+                else if (name.EndsWith("_text")) Label(name, root.transform, "");
+                else Image(name, root.transform);
+            }
+            return root;
+        }
+    }
+}
