@@ -130,6 +130,7 @@ namespace UnityEngine
             Paused = false;
             QuitRequested = false;
             Time.Reset();
+            Microphone.Reset();
             Resources.ClearCache();
             PlayerPrefs.Reload();
             AndroidStandIns.UnityPlayer.Reset();
@@ -268,6 +269,7 @@ namespace UnityEngine
                 : (float)Math.Min(0.333, Math.Max(0.0, (now - s_LastFrame).TotalSeconds));
             s_LastFrame = now;
             Time.Advance(dt);
+            Microphone.Advance();
 
             while (true)
             {
