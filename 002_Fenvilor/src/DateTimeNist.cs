@@ -21,7 +21,7 @@ public class DateTimeNist
         {
             DateTime returnDateTime = DateTime.MinValue;
 
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://ntp-a1.nict.go.jp/cgi-bin/json");
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Environment.GetEnvironmentVariable("FENVILOR_NICT_URL") ?? "https://ntp-a1.nict.go.jp/cgi-bin/json");
 
             request.Method = "GET";
             // コンテント・タイプを指定
