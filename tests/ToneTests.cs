@@ -2,45 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Fenvilor.Udp;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Fenvilor.Tests
 {
     public class ToneTests
     {
-        const int Rate = 16000;
-
-        static readonly Dictionary<char, int[]> Keys = new Dictionary<char, int[]>
-        {
-            { '1', new[] { 697, 1209 } }, { '5', new[] { 770, 1336 } }, { '8', new[] { 852, 1336 } },
-            { '*', new[] { 941, 1209 } }, { '0', new[] { 941, 1336 } }, { '#', new[] { 941, 1477 } },
-        };
-
-        /// <summary>A mono 16-bit WAV of parts "KEY MS" (the key's two tones), "- MS" (silence) or "HZ MS" (one tone).</summary>
-        static string Wav(params string[] parts)
-        {
-            var samples = new List<short>();
-            foreach (string part in parts)
-            {
-                string[] p = part.Split(' ');
-                int[] hz = p[0] == "-" ? new int[0] : p[0].Length == 1 ? Keys[p[0][0]] : new[] { int.Parse(p[0]) };
-                int n = Rate * int.Parse(p[1]) / 1000;
-                for (int i = 0; i < n; i++) samples.Add((short)(8000 * hz.Sum(f => Math.Sin(2 * Math.PI * f * i / Rate))));
-            }
-            string file = Path.Combine(Path.GetTempPath(), "fenvilor-tones-" + Guid.NewGuid().ToString("N") + ".wav");
-            using (var w = new BinaryWriter(File.Create(file)))
-            {
-                w.Write("RIFF".ToCharArray()); w.Write(36 + samples.Count * 2); w.Write("WAVEfmt ".ToCharArray());
-                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(Rate); w.Write(Rate * 2); w.Write((short)2); w.Write((short)16);
-                w.Write("data".ToCharArray()); w.Write(samples.Count * 2);
-                foreach (short s in samples) w.Write(s);
-            }
-            return file;
-        }
 
         static string[] Heard(params string[] parts)
         {
-            string wav = Wav(parts);
+            string wav = Tones.Wav(parts);
             try
             {
                 using (var app = new App("DTMFTest", env: "FENVILOR_MIC_WAV=" + wav))
@@ -97,6 +71,53 @@ namespace Fenvilor.Tests
                 app.Do("tap MicButton");
                 Assert.True(app.Printed("microphone ended"));
             }
+        }
+
+        static Texture2D Picture() { return (Texture2D)App.Find("Image").GetComponent<RawImage>().texture; }
+
+        static string[] Keys(App app) { return app.Lines.Where(l => l.StartsWith("OnTrig:")).ToArray(); }
+
+        [Fact]
+        public void UdpDtmfTestShowsTheTrainsFramesLogsTheKeysAndStopsBothOnPause()
+        {
+            string wav = Tones.Wav("- 300", "1 120", "- 80", "5 120");
+            try
+            {
+                using (var train = new Train())
+                using (var app = new App("UdpDtmfTest", null, false, "FENVILOR_TRAIN_HOST=127.0.0.2", "FENVILOR_MIC_WAV=" + wav))
+                {
+                    app.Do("tap ConnectButton", "tap StartReceiveButton");
+                    train.Send(UdpHelper.CmdTransferStart);
+                    app.Do("tap DtmfReadyButton", "tap DtmfRunButton", "wait 1");
+                    Assert.Contains(Picture().width, new[] { 32, 48 });
+                    Assert.Equal(new[] { "OnTrig:Pad1", "OnTrig:Pad5" }, Keys(app));
+
+                    app.Do("pause", "resume");
+                    Assert.True(app.Printed("microphone ended"));
+                    byte[] last = Picture().EncodedBytes;
+                    app.Do("wait 0.6");
+                    Assert.Same(last, Picture().EncodedBytes);
+                }
+            }
+            finally { File.Delete(wav); }
+        }
+
+        [Fact]
+        public void UdpDtmfTest2ShowsTheTrainsFramesAndLogsTheKeys()
+        {
+            string wav = Tones.Wav("- 300", "8 120", "- 80", "0 120");
+            try
+            {
+                using (var train = new Train())
+                using (var app = new App("UdpDtmfTest2", null, false, "FENVILOR_TRAIN_HOST=127.0.0.2", "FENVILOR_MIC_WAV=" + wav))
+                {
+                    app.Do("wait 1");
+                    Assert.Equal(1, train.Count(UdpHelper.CmdTransferStart));
+                    Assert.Contains(Picture().width, new[] { 32, 48 });
+                    Assert.Equal(new[] { "OnTrig:Pad8", "OnTrig:Pad0" }, Keys(app));
+                }
+            }
+            finally { File.Delete(wav); }
         }
     }
 }

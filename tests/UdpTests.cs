@@ -15,28 +15,6 @@ namespace Fenvilor.Tests
     {
         const string TrainHost = "FENVILOR_TRAIN_HOST=127.0.0.2";
 
-        /// <summary>The train stand-in on 127.0.0.2, keeping each command it gets with the time it came.</summary>
-        sealed class Train : IDisposable
-        {
-            // Its frames are named: the test runner shadow-copies Devices.dll away from its frames folder.
-            readonly TrainDevice device = new TrainDevice("127.0.0.2", null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "frames"));
-            readonly List<KeyValuePair<byte, DateTime>> got = new List<KeyValuePair<byte, DateTime>>();
-
-            public Train()
-            {
-                device.Received += (cmd, port) => { lock (got) got.Add(new KeyValuePair<byte, DateTime>(cmd, DateTime.UtcNow)); };
-                device.Start();
-            }
-
-            public int Count(byte cmd) { return Times(cmd).Length; }
-
-            public DateTime[] Times(byte cmd) { lock (got) return got.Where(p => p.Key == cmd).Select(p => p.Value).ToArray(); }
-
-            public void Clear() { lock (got) got.Clear(); }
-
-            public void Dispose() { device.Stop(); }
-        }
-
         /// <summary>The texture took the size of each of the train's two JPEGs while the app ran on.</summary>
         static void AssertShowsBothFrames(App app, Func<Texture2D> texture)
         {

@@ -1,8 +1,10 @@
-// The tone and sound developer scenes DTMFTest and SoundTest, and the prefab Prefabs/DTMFHelper.
+// The tone and sound developer scenes DTMFTest, UdpDtmfTest, UdpDtmfTest2 and SoundTest, and the prefab
+// Prefabs/DTMFHelper.
 using System.Collections.Generic;
 using Fenvilor.DTMF;
 using Fenvilor.Sound;
 using UnityEngine;
+using UnityEngine.UI;
 using static Fenvilor.Example.Layout;
 
 namespace Fenvilor.Example.Layouts
@@ -19,6 +21,12 @@ namespace Fenvilor.Example.Layouts
                 return helper;
             });
             Engine.RegisterScene("DTMFTest", DTMFTest);
+            Engine.RegisterScene("UdpDtmfTest", UdpDtmfTest);
+            Engine.RegisterScene("UdpDtmfTest2", () =>
+            {
+                GameObject canvas = Canvas("Canvas");
+                Set(canvas.AddComponent<UdpDtmfTest2Controller>(), "image", Picture(canvas));
+            });
             Engine.RegisterScene("SoundTest", SoundTest);
         }
 
@@ -33,6 +41,23 @@ namespace Fenvilor.Example.Layouts
         {
             MainCamera();
             Node("DTMFTest").AddComponent<DTMFTestController>();
+        }
+
+        /// <summary>The camera picture of the two UDP screens.</summary>
+        static RawImage Picture(GameObject canvas) { return Node("Image", canvas.transform).AddComponent<RawImage>(); }
+
+        static void UdpDtmfTest()
+        {
+            GameObject canvas = Canvas("Canvas");
+            Transform c = canvas.transform;
+            var test = canvas.AddComponent<UdpDtmfTestController>();
+            Set(test, "image", Picture(canvas));
+            Button("ConnectButton", c, test.Connect, "Connect");
+            Button("StartReceiveButton", c, test.StartReceive, "Start receive");
+            Button("StopReceiveButton", c, test.StopReceieve, "Stop receive");
+            Button("DtmfReadyButton", c, test.DtmfReady, "DTMF ready");
+            Button("DtmfRunButton", c, test.DtmfRun, "DTMF run");
+            Button("DtmfStopButton", c, test.DtmfStop, "DTMF stop");
         }
 
         static void SoundTest()
