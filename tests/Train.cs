@@ -1,4 +1,4 @@
-// Test helper: the train stand-in on 127.0.0.2, started for one test.
+// Test helper: the train stand-in (on 127.0.0.2 unless told otherwise), started for one test.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,15 +9,16 @@ using Devices;
 
 namespace Fenvilor.Tests
 {
-    /// <summary>The train stand-in on 127.0.0.2, keeping each command it gets with the time it came.</summary>
+    /// <summary>The train stand-in, keeping each command it gets with the time it came.</summary>
     internal sealed class Train : IDisposable
     {
         // Its frames are named: the test runner shadow-copies Devices.dll away from its frames folder.
-        readonly TrainDevice device = new TrainDevice("127.0.0.2", null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "frames"));
+        readonly TrainDevice device;
         readonly List<KeyValuePair<byte, DateTime>> got = new List<KeyValuePair<byte, DateTime>>();
 
-        public Train()
+        public Train(string host = "127.0.0.2")
         {
+            device = new TrainDevice(host, null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "frames"));
             device.Received += (cmd, port) => { lock (got) got.Add(new KeyValuePair<byte, DateTime>(cmd, DateTime.UtcNow)); };
             device.Start();
         }
@@ -29,8 +30,10 @@ namespace Fenvilor.Tests
         /// <summary>Sends a command to the train by hand, from this machine (frames then come to port 30865 here).</summary>
         public void Send(byte cmd)
         {
-            using (var client = new UdpClient()) client.Send(new byte[] { 0x42, cmd }, 2, new IPEndPoint(IPAddress.Parse("127.0.0.2"), TrainDevice.SecondPort));
+            using (var client = new UdpClient()) client.Send(new byte[] { 0x42, cmd }, 2, new IPEndPoint(IPAddress.Parse(device.Host), TrainDevice.SecondPort));
         }
+
+        public TrainDevice Device { get { return device; } }
 
         public void Clear() { lock (got) got.Clear(); }
 
