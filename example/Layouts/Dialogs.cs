@@ -10,7 +10,7 @@ namespace Fenvilor.Example.Layouts
         {
             Engine.RegisterPrefab("Prefabs/TemplatePopupCanvas", () => Popup("TemplatePopupCanvas", "", "", "はい", "いいえ"));
             Engine.RegisterPrefab("Prefabs/SSID_AndroidPopupCanvas", () => Popup("SSID_AndroidPopupCanvas", "SSID",
-                "プラレールのSSIDを変更しました。端末のWiFi設定から新しいSSIDに接続してください。", "設定を開く", "閉じる"));
+                "SSIDを変更しました。端末のWiFi設定から新しいSSIDに接続してください。", "設定を開く", "閉じる"));
         }
 
         static GameObject Popup(string name, string title, string message, string yes, string no)

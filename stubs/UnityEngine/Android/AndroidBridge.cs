@@ -1,6 +1,7 @@
 // Stand-in for Unity's Android bridge (AndroidJavaObject, AndroidJavaClass, AndroidJavaRunnable):
-// a Java class name finds the C# stand-in marked [JavaClass("that.java.Name")] in this folder, and
-// its members are called by name. An unknown class throws AndroidJavaException, as Java would.
+// a Java class name finds the C# stand-in marked [JavaClass] with that name (or its simple name, the
+// part after the last dot) in this folder, and its members are called by name. An unknown class
+// throws AndroidJavaException, as Java would.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +16,7 @@ namespace UnityEngine
         public AndroidJavaException(string message) : base(message) { }
     }
 
-    /// <summary>Marks the C# stand-in for a Java class.</summary>
+    /// <summary>Marks the C# stand-in for a Java class, by full or simple name.</summary>
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class JavaClassAttribute : Attribute
     {
@@ -64,7 +65,7 @@ namespace UnityEngine
                 }
             }
             Type type;
-            if (!s_Classes.TryGetValue(name, out type)) throw new AndroidJavaException("java.lang.ClassNotFoundException: " + name);
+            if (!s_Classes.TryGetValue(name, out type) && !s_Classes.TryGetValue(name.Substring(name.LastIndexOf('.') + 1), out type)) throw new AndroidJavaException("java.lang.ClassNotFoundException: " + name);
             return type;
         }
 

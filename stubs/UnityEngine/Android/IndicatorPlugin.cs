@@ -1,8 +1,8 @@
-// Stand-in for the busy-indicator plugin (Java class jp.co.evnetec.IndicatorManager) that
+// Stand-in for the busy-indicator plugin (the Java class IndicatorManager) that
 // FENVILORIndicatorManager calls: show prints and returns an id, dismiss prints the id it is given.
 namespace UnityEngine.AndroidStandIns
 {
-    [JavaClass("jp.co.evnetec.IndicatorManager")]
+    [JavaClass("IndicatorManager")]
     public class IndicatorManager
     {
         static int s_LastId;
