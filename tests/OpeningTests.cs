@@ -182,7 +182,7 @@ namespace Fenvilor.Tests
             return new[] { "FENVILOR_NETWORK=" + network, "FENVILOR_NICT_URL=" + server + "cgi-bin/json", "FENVILOR_MOVIE_URL=" + server + "movie/" };
         }
 
-        static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
