@@ -1,0 +1,12 @@
+// Stand-in for the record alert sound (Java class jp.co.evnetec.plarailwifi.lib.RecordAlert): loading
+// and playing it only print.
+namespace UnityEngine.AndroidStandIns
+{
+    [JavaClass("jp.co.evnetec.plarailwifi.lib.RecordAlert")]
+    public static class RecordAlert
+    {
+        public static void AlertLoad() { Engine.Print("android: record alert loaded"); }
+        public static void Play() { Engine.Print("android: record alert played"); }
+        public static void AlertPlay() { Engine.Print("android: record alert played"); }
+    }
+}
