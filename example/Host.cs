@@ -19,6 +19,9 @@ namespace Fenvilor.Example
 
     public class Host
     {
+        /// <summary>The scenes before the menu: started at a later scene, the movies the opening found are listed.</summary>
+        static readonly string[] FirstScenes = { Scenes.Terms, Scenes.Caution, Scenes.Opening };
+
         /// <summary>Scenes reached with the menu's music still playing: it is made first when starting there.</summary>
         static readonly string[] BgmScenes = { Scenes.Menu, Scenes.Howto, Scenes.AppOption, Scenes.ControlModeOption, Scenes.Video };
 
@@ -35,6 +38,7 @@ namespace Fenvilor.Example
                 Engine.Build(() => new GameObject("goCreateInstance").AddComponent<goCreateInstance>());
                 Engine.Frame();
                 if (BgmScenes.Contains(scene)) Layout.StartBgm();
+                if (!FirstScenes.Contains(scene)) MovieList.Instance.SetTestList();
             }
             Engine.LoadSceneNow(scene);
             Engine.Frame();
