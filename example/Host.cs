@@ -77,9 +77,16 @@ namespace Fenvilor.Example
             if (!Engine.FastMode) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(seconds));
         }
 
-        /// <summary>The active object of that name created last (the one on top).</summary>
+        /// <summary>The active object of that name created last (the one on top); "ROW/NAME": NAME under the object ROW.</summary>
         public static GameObject Find(string name)
         {
+            int slash = name.LastIndexOf('/');
+            if (slash > 0)
+            {
+                GameObject row = Find(name.Substring(0, slash));
+                return row == null ? null : row.GetComponentsInChildren<Transform>().Select(t => t.gameObject)
+                    .LastOrDefault(g => g.name == name.Substring(slash + 1));
+            }
             return Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>())
                 .Select(t => t.gameObject).LastOrDefault(g => g.name == name);
         }

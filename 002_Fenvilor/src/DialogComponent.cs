@@ -75,6 +75,14 @@ public class DialogComponent : MonoBehaviour
         return Create(TemplatePath, title, text, yes, no);
     }
 
+    /// <summary>
+    /// The video browser's delete question: yes deletes, no keeps; the popup is destroyed either way.
+    /// </summary>
+    public static DialogComponent ShowVideoDelete(string title, string text, Action yes, Action no)
+    {
+        return Create(TemplatePath, title, text, yes, no);
+    }
+
     private static DialogComponent Create(string path, string title, string text, Action yes, Action no)
     {
         GameObject obj = (GameObject)Instantiate(Resources.Load(path));

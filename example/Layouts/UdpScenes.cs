@@ -1,7 +1,9 @@
-// The train-link scenes: UdpTest (UdpTestController) and Driving (goDrivingScene), with the prefabs
-// they load: Prefabs/UdpHelper, Driving/MainCamera, Canvas/bg_Canvas and Canvas/cockpit_Canvas.
+// The train-link scenes: UdpTest (UdpTestController), MovieSaveTest (UdpTest's controls, a record
+// toggle and the convert dialog) and Driving (goDrivingScene), with the prefabs they load:
+// Prefabs/UdpHelper, Driving/MainCamera, Canvas/bg_Canvas and Canvas/cockpit_Canvas.
 using System;
 using Fenvilor.Udp;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 using static Fenvilor.Example.Layout;
@@ -12,7 +14,8 @@ namespace Fenvilor.Example.Layouts
     {
         public void Register()
         {
-            Engine.RegisterScene("UdpTest", UdpTest);
+            Engine.RegisterScene("UdpTest", () => UdpTest());
+            Engine.RegisterScene("MovieSaveTest", MovieSave);
             Engine.RegisterScene("Driving", () => Node("DrivingScene").AddComponent<goDrivingScene>());
             Engine.RegisterPrefab("Prefabs/UdpHelper", () =>
             {
@@ -31,7 +34,7 @@ namespace Fenvilor.Example.Layouts
             Engine.RegisterPrefab("Canvas/cockpit_Canvas", CockpitCanvas);
         }
 
-        static void UdpTest()
+        static Transform UdpTest()
         {
             GameObject canvas = Canvas("Canvas");
             Transform c = canvas.transform;
@@ -41,6 +44,20 @@ namespace Fenvilor.Example.Layouts
             Button("CameraB", c, controller.OnClickCameraB, "Camera B");
             Button("Start", c, controller.OnClickStart, "Start");
             Button("Stop", c, controller.OnClickStop, "Stop");
+            return c;
+        }
+
+        /// <summary>The recording needs the link: UdpTest's screen, plus the record toggle and the convert dialog.</summary>
+        static void MovieSave()
+        {
+            Transform c = UdpTest();
+            var test = c.gameObject.AddComponent<MovieSaveTest>();
+            Toggle record = Toggle("Record", c, null, "REC");
+            UnityEventTools.AddObjectPersistentListener<Toggle>(record.onValueChanged, test.OnMovieSave, record);
+            var convert = Node("RecordConvertDialog", c).AddComponent<RecordConverDialogView>();
+            GameObject convertPanel = Node("ConvertPanel", convert.transform, false);
+            Label("Text", convertPanel.transform, "動画を変換しています");
+            Set(convert, "dialog", convertPanel);
         }
 
         /// <summary>The camera picture (a sprite whose texture takes each frame) and the snow layer over it.</summary>
