@@ -1,0 +1,10 @@
+/// <summary>
+/// 列車の種別
+/// </summary>
+public enum TrainType
+{
+    Hokkaido,
+    Shinkansen,
+    Tokkyuu,
+    Tsuukin,
+}
