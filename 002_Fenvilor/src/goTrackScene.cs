@@ -1626,7 +1626,7 @@ public class goTrackScene : goSceneBase<goTrackScene>
     SoundGroup runGroup;
     SoundGroup brakeGroup;
     SoundGroup currentSoundGroup;
-    PopupCanvas popup;
+    DialogComponent popup;
 
     IRModeSoundSet nextAnnounceSet10;
 
