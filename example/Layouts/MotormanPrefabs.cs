@@ -11,11 +11,14 @@ namespace Fenvilor.Example.Layouts
     {
         public void Register()
         {
-            foreach (string camera in new[] { "MainCamera", "CaptureCamera", "SpotCamera" })
+            Engine.RegisterPrefab("Track/MainCamera", () =>
             {
-                string name = camera;
-                Engine.RegisterPrefab("Track/" + name, () => Camera(name));
-            }
+                GameObject camera = Camera("MainCamera");
+                camera.AddComponent<AudioListener>();
+                return camera;
+            });
+            Engine.RegisterPrefab("Track/CaptureCamera", () => Camera("CaptureCamera"));
+            Engine.RegisterPrefab("Track/SpotCamera", () => Camera("SpotCamera"));
             Engine.RegisterPrefab("Track/H5", Train);
             Engine.RegisterPrefab("Track/rail00", () => Model("rail00"));
             Engine.RegisterPrefab("Track/TreeObj", () => Model("TreeObj"));

@@ -167,6 +167,12 @@ namespace UnityEngine
                 return p;
             }
 
+            /// <summary>Unity objects are objects even when they are IEnumerable (like a sound set).</summary>
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                return typeof(Object).IsAssignableFrom(objectType) ? CreateObjectContract(objectType) : base.CreateContract(objectType);
+            }
+
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 var c = base.CreateObjectContract(objectType);
