@@ -62,7 +62,7 @@ public class DialogComponent : MonoBehaviour
     /// </summary>
     public static DialogComponent Show(string title, string text, Action ok)
     {
-        DialogComponent dialog = Create(TemplatePath, title, text, ok, null);
+        DialogComponent dialog = Create(title, text, ok, null);
         dialog.noButton.SetActive(false);
         return dialog;
     }
@@ -72,7 +72,7 @@ public class DialogComponent : MonoBehaviour
     /// </summary>
     public static DialogComponent Show(string title, string text, Action yes, Action no)
     {
-        return Create(TemplatePath, title, text, yes, no);
+        return Create(title, text, yes, no);
     }
 
     /// <summary>
@@ -80,12 +80,12 @@ public class DialogComponent : MonoBehaviour
     /// </summary>
     public static DialogComponent ShowVideoDelete(string title, string text, Action yes, Action no)
     {
-        return Create(TemplatePath, title, text, yes, no);
+        return Show(title, text, yes, no);
     }
 
-    private static DialogComponent Create(string path, string title, string text, Action yes, Action no)
+    private static DialogComponent Create(string title, string text, Action yes, Action no)
     {
-        GameObject obj = (GameObject)Instantiate(Resources.Load(path));
+        GameObject obj = (GameObject)Instantiate(Resources.Load(TemplatePath));
         DialogComponent dialog = obj.GetComponent<DialogComponent>();
         dialog.SetDialogTitleText(title);
         dialog.SetDialogText(text);
