@@ -21,7 +21,6 @@ namespace Fenvilor.Tests
             return new App(Scenes.ControlMode, device, fast, env.Concat(new[] { "FENVILOR_TRAIN_HOST=127.0.0.2" }).ToArray());
         }
 
-        internal static Texture2D Picture(string name) { return (Texture2D)App.Find(name).GetComponent<RawImage>().texture; }
 
         internal static float Speed()
         {
@@ -40,17 +39,17 @@ namespace Fenvilor.Tests
                 app.Do("wait 0.8", "slide Lever 1", "wait 0.2");
                 Assert.Equal(2, train.Count(UdpHelper.CmdChangeDriverCamera));
                 Assert.Equal(1, train.Count(UdpHelper.CmdTransferStart));
-                Assert.Contains(Picture("CameraImage").width, new[] { 32, 48 });
+                Assert.Contains(App.Picture("CameraImage").width, new[] { 32, 48 });
 
                 train.Clear();
                 app.Do("pause", "wait 0.3");
                 Assert.Equal(1, train.Count(UdpHelper.CmdGearStop));
                 Assert.Equal(2f, App.Find("Lever").GetComponent<Slider>().value);
-                byte[] last = Picture("CameraImage").EncodedBytes;
+                byte[] last = App.Picture("CameraImage").EncodedBytes;
 
                 app.Do("resume", "wait 0.8");
                 Assert.Equal(1, train.Count(UdpHelper.CmdTransferStart));
-                Assert.NotSame(last, Picture("CameraImage").EncodedBytes);
+                Assert.NotSame(last, App.Picture("CameraImage").EncodedBytes);
             }
         }
 

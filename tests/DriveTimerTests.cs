@@ -140,7 +140,7 @@ namespace Fenvilor.Tests
 
                     app.Do("wait 2.8");
                     Assert.Null(App.Find("Warp"));
-                    Assert.Contains(Picture("MovieScreen").width, new[] { 32, 48 });
+                    Assert.Contains(App.Picture("MovieScreen").width, new[] { 32, 48 });
 
                     app.Do("wait 1");
                     shown = app.Show();

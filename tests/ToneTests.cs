@@ -73,8 +73,6 @@ namespace Fenvilor.Tests
             }
         }
 
-        static Texture2D Picture() { return (Texture2D)App.Find("Image").GetComponent<RawImage>().texture; }
-
         static string[] Keys(App app) { return app.Lines.Where(l => l.StartsWith("OnTrig:")).ToArray(); }
 
         [Fact]
@@ -89,14 +87,14 @@ namespace Fenvilor.Tests
                     app.Do("tap ConnectButton", "tap StartReceiveButton");
                     train.Send(UdpHelper.CmdTransferStart);
                     app.Do("tap DtmfReadyButton", "tap DtmfRunButton", "wait 1");
-                    Assert.Contains(Picture().width, new[] { 32, 48 });
+                    Assert.Contains(App.Picture("Image").width, new[] { 32, 48 });
                     Assert.Equal(new[] { "OnTrig:Pad1", "OnTrig:Pad5" }, Keys(app));
 
                     app.Do("pause", "resume");
                     Assert.True(app.Printed("microphone ended"));
-                    byte[] last = Picture().EncodedBytes;
+                    byte[] last = App.Picture("Image").EncodedBytes;
                     app.Do("wait 0.6");
-                    Assert.Same(last, Picture().EncodedBytes);
+                    Assert.Same(last, App.Picture("Image").EncodedBytes);
                 }
             }
             finally { File.Delete(wav); }
@@ -113,7 +111,7 @@ namespace Fenvilor.Tests
                 {
                     app.Do("wait 1");
                     Assert.Equal(1, train.Count(UdpHelper.CmdTransferStart));
-                    Assert.Contains(Picture().width, new[] { 32, 48 });
+                    Assert.Contains(App.Picture("Image").width, new[] { 32, 48 });
                     Assert.Equal(new[] { "OnTrig:Pad8", "OnTrig:Pad0" }, Keys(app));
                 }
             }

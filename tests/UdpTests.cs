@@ -28,7 +28,6 @@ namespace Fenvilor.Tests
             Assert.Contains("48x32", sizes);
         }
 
-        static Texture2D RawTexture() { return (Texture2D)App.Find("Image").GetComponent<RawImage>().texture; }
 
         [Fact]
         public void UdpTestConnectsStreamsAndSendsItsButtonsCommands()
@@ -39,7 +38,7 @@ namespace Fenvilor.Tests
                 app.Do("wait 0.5");
                 Assert.Equal(1, train.Count(UdpHelper.CmdChangeDriverCamera));
                 Assert.Equal(1, train.Count(UdpHelper.CmdTransferStart));
-                AssertShowsBothFrames(app, RawTexture);
+                AssertShowsBothFrames(app, () => App.Picture("Image"));
 
                 app.Do("tap CameraA", "tap CameraB", "wait 0.2");
                 Assert.Equal(2, train.Count(UdpHelper.CmdChangeDriverCamera));
@@ -47,13 +46,13 @@ namespace Fenvilor.Tests
 
                 app.Do("tap Stop", "wait 0.4");
                 Assert.Equal(1, train.Count(UdpHelper.CmdTransferStop));
-                byte[] last = RawTexture().EncodedBytes;
+                byte[] last = App.Picture("Image").EncodedBytes;
                 app.Do("wait 0.6");
-                Assert.Same(last, RawTexture().EncodedBytes);
+                Assert.Same(last, App.Picture("Image").EncodedBytes);
 
                 app.Do("tap Start", "wait 0.6");
                 Assert.Equal(2, train.Count(UdpHelper.CmdTransferStart));
-                Assert.NotSame(last, RawTexture().EncodedBytes);
+                Assert.NotSame(last, App.Picture("Image").EncodedBytes);
             }
         }
 

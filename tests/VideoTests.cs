@@ -95,7 +95,7 @@ namespace Fenvilor.Tests
                 var sizes = new HashSet<int>();
                 for (int i = 0; i < 3; i++)
                 {
-                    sizes.Add(App.Find("Screen").GetComponent<RawImage>().texture.width);
+                    sizes.Add(App.Picture("Screen").width);
                     app.Do("wait 0.1");
                 }
                 Assert.Equal(new HashSet<int> { 32, 48 }, sizes);
