@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using Devices;
 using Fenvilor.Udp;
 using UnityEngine;
 using UnityEngine.UI;
@@ -151,13 +155,27 @@ namespace Fenvilor.Tests
             using (var train = new Train())
             using (var app = Drive("\"WifiConnect\": 1", false))
             {
+                var frames = new List<byte[]>();
+                app.Do("wait 0.5");
+                UdpHelper.Instance.OnRecieved += f => frames.Add((byte[])f.Clone());
                 // The press turns recording on and tells the train; the click resends the command.
-                app.Do("wait 0.5", "tap MovieToggle", "wait 2.2");
+                app.Do("tap MovieToggle", "wait 2.2");
                 Assert.Equal(2, train.Count(UdpHelper.CmdRecordStart));
                 Assert.True(app.Printed("android: record alert played"));
                 Assert.Contains("RecTime \"00:02\"", app.Show());
                 string avi = Directory.GetFiles(RecordFolder(app), "*.avi").Single();
                 Assert.Matches("^\\d{14}\\.avi$", Path.GetFileName(avi));
+
+                // The train's frames come 200 ms apart; one sent a frame (33 ms of game time) after the last is dropped.
+                Engine.FastMode = true;
+                int seen = frames.Count;
+                while (frames.Count == seen) { Thread.Sleep(10); app.Do("wait 0.01"); }
+                using (var client = new UdpClient())
+                    foreach (var p in TrainDevice.Packetize(frames.Last())) client.Send(p, p.Length, "127.0.0.1", TrainDevice.FramePort);
+                Thread.Sleep(20);
+                app.Do("wait 0.01");
+                Engine.FastMode = false;
+                Assert.Equal(seen + 2, frames.Count);
 
                 app.Do("tap MovieToggle");
                 Assert.Contains("ConvertPanel", app.Show());
@@ -168,12 +186,8 @@ namespace Fenvilor.Tests
                 string mp4 = Path.ChangeExtension(avi, ".mp4");
                 Assert.False(File.Exists(avi));
                 Assert.Contains(app.Lines, l => l.StartsWith("android: media scan") && l.EndsWith(Path.GetFileName(mp4)));
-
-                // The frames play back: 15 a second give the duration.
-                var player = App.Find("VideoManager").GetComponent<MediaPlayerCtrl>();
-                player.Load(mp4);
-                int frames = player.GetDuration() * 15 / 1000;
-                Assert.InRange(frames, 3, 12);
+                Assert.True(seen >= 5);
+                Assert.Equal(frames.Take(seen + 1).SelectMany(f => f).ToArray(), File.ReadAllBytes(mp4));
             }
         }
 

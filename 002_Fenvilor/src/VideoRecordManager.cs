@@ -38,7 +38,7 @@ public class VideoRecordManager
     private int frameCount;
 
     /// <summary>
-    /// The record timer.
+    /// The game time of the last written frame.
     /// </summary>
     private float recordTimer;
 
@@ -52,17 +52,14 @@ public class VideoRecordManager
         // another subscription to the shared UdpHelper.
         UdpHelper.Instance.OnRecieved += (bytes) =>
         {
-            // Time.deltaTime is the frame time, not the time between packets, so this throttle
-            // assumes packets are handled on the main thread, at most a few per frame.
-            this.recordTimer += Time.deltaTime;
-            // Packets arriving within about 35 ms of the last written one are dropped, capping
-            // writes at roughly 28 per second.
-            if (this.recordTimer < 0.035f)
+            // Frames arriving within about 35 ms (game time) of the last written one are dropped,
+            // capping writes at roughly 28 per second.
+            if (Time.time - this.recordTimer < 0.035f)
             {
                 return;
             }
 
-            this.recordTimer = 0;
+            this.recordTimer = Time.time;
 
             this.videoRecordHelper.WriteRecord(bytes);
         };
