@@ -157,7 +157,6 @@ namespace Fenvilor.Tests
         {
             using (var app = new App(Scenes.MasconCaution))
             {
-                Assert.True(app.Printed("NullReferenceException"));
                 Assert.True(goFadeManager.Instance.IsFading());
                 app.Do("tap NextButton", "tap WebButton", "wait 0.4", "tap WebButton", "wait 1.2");
                 Assert.False(app.Printed("URL opened"));

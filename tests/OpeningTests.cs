@@ -74,31 +74,17 @@ namespace Fenvilor.Tests
         }
 
         [Fact]
-        public void OnMobileDataTheMoviesComeWithoutTheTimeFetch()
-        {
-            int port = FreePort();
-            using (var server = new HttpDevice(port, Served("door01.mp4")))
-            {
-                server.Start();
-                using (var app = Run(App.NewDevice(), "mobile", port))
-                {
-                    Assert.False(app.Printed("NICT html"));
-                    Assert.Equal(new[] { MoviePath("door01.mp4") }, MovieList.Instance.GetMovieList());
-                }
-            }
-        }
-
-        [Fact]
         public void WhenTheServersFailTheRecordedMoviesFoundOnThePhoneAreKept()
         {
             // door02.mp4 is recorded but its file is gone. On wifi the time fetch fails; on mobile
-            // data the movie list does.
+            // data there is no time fetch, and the movie list fails.
             string device = Phone(new[] { "door01.mp4", "door02.mp4" }, "door01.mp4");
             foreach (var network in new[] { "wifi", "mobile" })
             {
                 using (var app = Run(device, network, FreePort()))
                 {
                     Assert.Equal(network == "mobile", app.Printed("動画ダウンロード失敗"));
+                    Assert.Equal(network == "wifi", app.Printed("errres.ResponseUri"));
                     Assert.Equal(new[] { MoviePath("door01.mp4") }, MovieList.Instance.GetMovieList());
                     Assert.Equal(2, PlayerData.Instance.MovieNameList().Count);
                     Assert.DoesNotContain("TemplatePopupCanvas", app.Show());

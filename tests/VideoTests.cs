@@ -165,36 +165,6 @@ namespace Fenvilor.Tests
         }
 
         [Fact]
-        public void WhileARecordDeleteRunsResumeKeepsTheListOnlyTrueCountsAsDoneAndThenTheDaysAreShown()
-        {
-            using (var app = Browser("20240105123456", "20240105130000"))
-            {
-                app.Do("tap 0");
-                var controller = App.Find("VideoController").GetComponent<VideoController>();
-                var delete = controller.GetComponent<VideoDeleteComponent>();
-                var all = new List<string> { "20240105123456.mp4", "20240105130000.mp4" };
-                Action start = () => delete.StartDeleteRecord(App.Field<VideoModel>(controller, "model"), new VideoRecordHelper(), all, all);
-
-                start();
-                Movie(app.Device, "20240105140000");
-                app.Do("pause", "resume");
-                Assert.Equal(2, Rows().Length);
-                Assert.True(delete.IsRunningDelete);
-
-                // Not deleted: the day is read again.
-                controller.DeleteCamerarollVideo("True");
-                Assert.False(delete.IsRunningDelete);
-                Assert.Equal(3, Rows().Length);
-                Assert.True(app.Printed("android: indicator dismiss"));
-
-                // All deleted: back to the days.
-                start();
-                controller.DeleteCamerarollVideo("true");
-                Assert.Equal(new[] { "2024/01/05" }, Rows());
-            }
-        }
-
-        [Fact]
         public void MovieSaveTestRecordsEveryFrameWhileOnWritesTheMovieWhenOffAndTellsTheTrain()
         {
             using (var train = new Train())

@@ -45,13 +45,11 @@ public class goRouteManager : goSingletonBehaviour<goRouteManager>
         Tokyo,
     }
 
-    private eRouteId _routeId = eRouteId.BulletTrain_N700A;
     private int _depotIndex;
     private float _sectionPer;
 
     public RouteData GetRouteData(eRouteId routeId)
     {
-        _routeId = routeId;
         RouteData route = new RouteData();
         route._startStationType = eStationType.Station00;
         route._depotDataList = new List<DepotData>

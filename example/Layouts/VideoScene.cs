@@ -29,7 +29,7 @@ namespace Fenvilor.Example.Layouts
             scroll.content = content.AddComponent<RectTransform>();
             var items = content.AddComponent<ItemControllerLimited>();
             InfiniteScroll infinite = content.GetComponent<InfiniteScroll>();
-            Set(infinite, "instantateItemCount", 30);
+            Set(infinite, "rowCount", 30);
 
             GameObject deleteBtn = Image("DeleteButton", c).gameObject;
             deleteBtn.AddComponent<Button>();

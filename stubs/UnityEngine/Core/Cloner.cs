@@ -21,7 +21,7 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original, Transform parent, Vector3? position = null, Quaternion? rotation = null)
         {
-            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (original == null) throw new ArgumentException("Instantiate: nothing to copy (null).");
             var go = original as GameObject;
             var comp = original as Component;
             if (go == null && comp == null)

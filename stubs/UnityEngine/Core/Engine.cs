@@ -112,7 +112,6 @@ namespace UnityEngine
             Print("scene loaded: " + name);
             Action build;
             if (s_Scenes.TryGetValue(name, out build)) Build(build);
-            SceneManagement.SceneManager.RaiseSceneLoaded(name);
         }
 
         /// <summary>Destroys every object, prefab and pending work: a fresh player for the next run.</summary>
@@ -381,7 +380,7 @@ namespace UnityEngine
             }
             else if (comp != null)
             {
-                if (comp is Transform) { Debug.LogError("Can't destroy Transform component."); return; }
+                if (comp is Transform) { Debug.LogError("Destroy: a Transform goes only with its GameObject (" + comp.name + ")."); return; }
                 DestroyComponent(comp, comp.m_GameObject.activeInHierarchy);
                 comp.m_GameObject.m_Components.Remove(comp);
             }
@@ -417,7 +416,7 @@ namespace UnityEngine
             if (routine == null) throw new NullReferenceException("routine is null");
             if (!owner.m_GameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("StartCoroutine: " + owner.name + " is not active, so the coroutine does not run.");
                 return null;
             }
             var co = new Coroutine(owner, routine);
@@ -499,5 +498,4 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 }

@@ -77,12 +77,8 @@ namespace UnityEngine
             if (type == null) throw new ArgumentNullException("type");
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (r == null) continue;
-                    if (r == typeof(RectTransform)) { EnsureRectTransform(); continue; }
-                    if (GetComponent(r) == null) AddComponent(r);
-                }
+                if (req.Needed == typeof(RectTransform)) EnsureRectTransform();
+                else if (GetComponent(req.Needed) == null) AddComponent(req.Needed);
             }
             if (type == typeof(RectTransform)) { EnsureRectTransform(); return transform; }
             var comp = (Component)Activator.CreateInstance(type, true);

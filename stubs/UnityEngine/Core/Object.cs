@@ -19,8 +19,6 @@ namespace UnityEngine
             set { var c = this as Component; if (c != null && c.m_GameObject != null) c.m_GameObject.name = value; else m_Name = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() { return m_InstanceID; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
@@ -70,7 +68,7 @@ namespace UnityEngine
             if (go == null) return;
             if (go.transform.parent != null)
             {
-                Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+                Debug.LogWarning("DontDestroyOnLoad: " + go.name + " has a parent; only a whole tree, from its root, outlives a load.");
                 return;
             }
             go.m_DontDestroyOnLoad = true;
@@ -81,9 +79,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjectsOfType(type).ToArray(); }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52 }
 
     public class ScriptableObject : Object
     {

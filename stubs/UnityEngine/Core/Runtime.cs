@@ -12,13 +12,9 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static readonly DateTime s_Start = DateTime.Now;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float timeScale = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return (float)(DateTime.Now - s_Start).TotalSeconds; } }
 
         internal static void Advance(float dt) { deltaTime = dt; time += dt; frameCount++; }
         internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
@@ -28,28 +24,23 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { Engine.Print(Convert.ToString(message)); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Engine.Print("Warning: " + message); }
         public static void LogError(object message) { Engine.Print("Error: " + message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception e) { Engine.Print("Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { Android }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
         public const string identifier = "com.fenvilor.app";
         public static int targetFrameRate = 30;
-        public static bool runInBackground;
 
         public static string version { get { return "1.0.0"; } }
-        public static string productName { get { return "Fenvilor"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static bool isPlaying { get { return true; } }
 
         /// <summary>The phone's storage root (as /storage/emulated/0 on a phone).</summary>
@@ -75,7 +66,6 @@ namespace UnityEngine
 
         public static string persistentDataPath { get { return AppFolder("files"); } }
         public static string temporaryCachePath { get { return AppFolder("cache"); } }
-        public static string dataPath { get { return AppFolder("base.apk"); } }
 
         public static NetworkReachability internetReachability
         {
@@ -92,7 +82,7 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { Engine.Print("URL opened: " + url); }
 
-        [Obsolete("Use SceneManager.LoadScene")]
+        [Obsolete("An older name for SceneManager.LoadScene.")]
         public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
 
         public static void Quit() { Engine.Quit(); }
@@ -115,16 +105,12 @@ namespace UnityEngine
     {
         public static string operatingSystem { get { return "Android OS 8.1.0 / API-27 (OPM1.171019.011/4448085)"; } }
         public static string deviceModel { get { return "Generic Android-Phone"; } }
-        public static string deviceUniqueIdentifier { get { return "0000-fenvilor-device"; } }
     }
 
     public static class Input
     {
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static int touchCount { get { return 0; } }
         public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
     }
 
     /// <summary>Kept in memory and written to the device folder on Save (and when the app quits).</summary>
@@ -158,8 +144,6 @@ namespace UnityEngine
         internal static void Reload() { s_Values = null; }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void SetInt(string key, int value) { Values[key] = value; }
         public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value; }
@@ -184,8 +168,6 @@ namespace UnityEngine
     {
         public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, UnityJson.Settings); }
         public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type, UnityJson.Settings); }
-        public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj, UnityJson.Settings); }
-        public static void FromJsonOverwrite(string json, object target) { JsonConvert.PopulateObject(json, target, UnityJson.Settings); }
     }
 
     public sealed class WWW
@@ -209,36 +191,17 @@ namespace UnityEngine
     public sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
-
-    public abstract class PropertyAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : PropertyAttribute
+    public sealed class RangeAttribute : Attribute
     {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HeaderAttribute : PropertyAttribute
-    {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public RangeAttribute(float min, float max) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-            : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
+        public readonly Type Needed;
+        public RequireComponent(Type needed) { Needed = needed; }
     }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
 }
 
 namespace UnityEngine.Networking
@@ -249,9 +212,6 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine.Assertions
 {
-    public static class Assert
-    {
-        public static void IsTrue(bool condition) { if (!condition) Debug.LogError("Assertion failed"); }
-        public static void IsNotNull(object value) { if (value == null) Debug.LogError("Assertion failed: value is null"); }
-    }
+    /// <summary>The namespace exists; nothing in it is used by the app.</summary>
+    internal static class AssertionsNamespace { }
 }

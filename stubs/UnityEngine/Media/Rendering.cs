@@ -6,14 +6,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 }
     public enum LightType { Spot, Directional, Point }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public IntPtr GetNativeTexturePtr() { return new IntPtr(GetInstanceID()); }
         public int GetNativeTextureID() { return GetInstanceID(); }
     }
 
@@ -39,7 +38,6 @@ namespace UnityEngine
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void ReadPixels(Rect source, int destX, int destY) { }
-        public byte[] EncodeToPNG() { return EncodedBytes; }
     }
 
     internal static class ImageHeader
@@ -110,7 +108,6 @@ namespace UnityEngine
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         T Get<T>(string key) { object v; return m_Values.TryGetValue(key, out v) ? (T)v : default(T); }
-        public bool HasProperty(string name) { return m_Values.ContainsKey(name); }
         public void SetFloat(string name, float value) { m_Values[name] = value; }
         public float GetFloat(string name) { return Get<float>(name); }
         public void SetColor(string name, Color value) { m_Values[name] = value; }
@@ -118,7 +115,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) { m_Values[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name); }
         public void SetTextureOffset(string name, Vector2 value) { m_Values[name + "_ST_Offset"] = value; }
-        public Vector2 GetTextureOffset(string name) { return Get<Vector2>(name + "_ST_Offset"); }
     }
 
     public class TextAsset : Object
@@ -144,7 +140,6 @@ namespace UnityEngine
         public Vector2[] uv = new Vector2[0];
         public int[] triangles = new int[0];
         public Bounds bounds;
-        public int vertexCount { get { return vertices.Length; } }
 
         public void RecalculateNormals()
         {
@@ -187,11 +182,9 @@ namespace UnityEngine
 
         public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
         public Material[] materials { get { return sharedMaterial == null ? new Material[0] : new[] { sharedMaterial }; } }
-        public Material[] sharedMaterials { get { return materials; } }
     }
 
     public sealed class MeshRenderer : Renderer { }
-    public sealed class SkinnedMeshRenderer : Renderer { }
     public sealed class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
 
     public sealed class Camera : Behaviour
@@ -199,10 +192,7 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public bool orthographic;
-        public float orthographicSize = 5f;
         public int cullingMask = -1;
-        public Color backgroundColor = Color.black;
         public float depth;
 
         public static Camera main
@@ -215,8 +205,6 @@ namespace UnityEngine
         }
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
 
         /// <summary>Projection into clip space: Unity's camera looks down its +z axis.</summary>
         Matrix4x4 ViewProjection
@@ -233,12 +221,6 @@ namespace UnityEngine
             Vector4 c = ViewProjection.Multiply(new Vector4(p.x, p.y, p.z, 1));
             Vector3 local = transform.InverseTransformPoint(p);
             return new Vector3((c.x / c.w + 1f) / 2f, (c.y / c.w + 1f) / 2f, local.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            Vector3 v = WorldToViewportPoint(p);
-            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
         }
 
         public Vector3 ViewportToWorldPoint(Vector3 v)
@@ -265,7 +247,6 @@ namespace UnityEngine
     {
         public LightType type = LightType.Point;
         public Color color = Color.white;
-        public float intensity = 1f;
     }
 
     public sealed class Animator : Behaviour
@@ -273,11 +254,8 @@ namespace UnityEngine
         readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
         public bool GetBool(string name) { object v; return m_Parameters.TryGetValue(name, out v) && (bool)v; }
-        public void SetInteger(string name, int value) { m_Parameters[name] = value; }
-        public int GetInteger(string name) { object v; return m_Parameters.TryGetValue(name, out v) ? (int)v : 0; }
         public void SetFloat(string name, float value) { m_Parameters[name] = value; }
         public float GetFloat(string name) { object v; return m_Parameters.TryGetValue(name, out v) ? (float)v : 0f; }
-        public void SetTrigger(string name) { m_Parameters[name] = true; }
         public void Play(string stateName) { m_Parameters["state"] = stateName; }
     }
 

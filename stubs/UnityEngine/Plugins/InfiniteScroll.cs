@@ -12,16 +12,16 @@ using UnityEngine.EventSystems;
 public class InfiniteScroll : UIBehaviour
 {
     [Serializable]
-    public class OnItemPositionChange : UnityEvent<int, GameObject> { }
+    public class RowFillEvent : UnityEvent<int, GameObject> { }
 
     [SerializeField]
     RectTransform itemPrototype;
 
     /// <summary>How many rows it makes; as nothing scrolls, enough for the longest list shown.</summary>
     [SerializeField]
-    int instantateItemCount = 9;
+    int rowCount = 9;
 
-    public OnItemPositionChange onUpdateItem = new OnItemPositionChange();
+    public RowFillEvent onUpdateItem = new RowFillEvent();
 
     /// <summary>The rows, top first.</summary>
     [NonSerialized]
@@ -34,7 +34,7 @@ public class InfiniteScroll : UIBehaviour
     {
         IInfiniteScrollSetup[] setups = GetComponents<IInfiniteScrollSetup>();
         itemPrototype.gameObject.SetActive(false);
-        for (int i = 0; i < instantateItemCount; i++)
+        for (int i = 0; i < rowCount; i++)
         {
             RectTransform item = Instantiate(itemPrototype, transform);
             item.name = i.ToString();

@@ -13,46 +13,30 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
     public class UIBehaviour : MonoBehaviour
     {
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
-    public class EventSystem : UIBehaviour
-    {
-        public static EventSystem current { get { return FindObjectOfType<EventSystem>(); } }
-    }
+    public class EventSystem : UIBehaviour { }
 
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public GameObject pointerPress { get; set; }
-        public GameObject pointerEnter { get; set; }
         public bool dragging { get; set; }
-        public int clickCount { get; set; }
     }
 
-    public enum EventTriggerType
-    {
-        PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6,
-        Scroll = 7, UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12,
-        BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16
-    }
+    public enum EventTriggerType { PointerDown, PointerUp, PointerClick }
 
-    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
-        IPointerEnterHandler, IPointerExitHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }
@@ -80,11 +64,6 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerDown(PointerEventData d) { Execute(EventTriggerType.PointerDown, d); }
         public virtual void OnPointerUp(PointerEventData d) { Execute(EventTriggerType.PointerUp, d); }
         public virtual void OnPointerClick(PointerEventData d) { Execute(EventTriggerType.PointerClick, d); }
-        public virtual void OnPointerEnter(PointerEventData d) { Execute(EventTriggerType.PointerEnter, d); }
-        public virtual void OnPointerExit(PointerEventData d) { Execute(EventTriggerType.PointerExit, d); }
-        public virtual void OnBeginDrag(PointerEventData d) { Execute(EventTriggerType.BeginDrag, d); }
-        public virtual void OnDrag(PointerEventData d) { Execute(EventTriggerType.Drag, d); }
-        public virtual void OnEndDrag(PointerEventData d) { Execute(EventTriggerType.EndDrag, d); }
     }
 
     public static class ExecuteEvents
@@ -94,9 +73,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown((PointerEventData)d);
         public static EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp((PointerEventData)d);
         public static EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick((PointerEventData)d);
-        public static EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag((PointerEventData)d);
-        public static EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag((PointerEventData)d);
-        public static EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag((PointerEventData)d);
 
         /// <summary>Calls the handler on every active and enabled component of target that has it.</summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler

@@ -11,7 +11,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -29,7 +28,6 @@ namespace UnityEngine.Events
         protected void AddCall(Delegate d) { m_Runtime.Add(d); }
         protected void RemoveCall(Delegate d) { m_Runtime.Remove(d); }
         public void RemoveAllListeners() { m_Runtime.Clear(); }
-        public int GetPersistentEventCount() { return m_Persistent.Count; }
 
         internal void AddPersistent(Delegate d, bool hasArg, object arg)
         {
@@ -112,7 +110,5 @@ namespace UnityEditor.Events
         {
             ev.AddPersistent(call, true, argument);
         }
-        public static void AddBoolPersistentListener(UnityEventBase ev, UnityAction<bool> call, bool argument) { ev.AddPersistent(call, true, argument); }
-        public static void AddIntPersistentListener(UnityEventBase ev, UnityAction<int> call, int argument) { ev.AddPersistent(call, true, argument); }
     }
 }

@@ -6,20 +6,10 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera;
-        public RenderMode renderMode;
         public int sortingOrder;
-    }
-
-    public sealed class CanvasGroup : Behaviour
-    {
-        public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 
@@ -31,7 +21,6 @@ namespace UnityEngine.UI
         static Material s_DefaultMaterial;
         [SerializeField] protected Material m_Material;
         [SerializeField] Color m_Color = Color.white;
-        public bool raycastTarget = true;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 
@@ -59,18 +48,14 @@ namespace UnityEngine.UI
 
         [SerializeField] Sprite m_Sprite;
         public Type type;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Sprite overrideSprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public Texture mainTexture { get { return m_Sprite == null ? null : m_Sprite.texture; } }
     }
 
     public class RawImage : MaskableGraphic
     {
         [SerializeField] Texture m_Texture;
-        public Rect uvRect = new Rect(0, 0, 1, 1);
         public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
     }
 
@@ -78,8 +63,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] string m_Text = "";
         public int fontSize = 14;
-        public bool supportRichText = true;
-        public TextAnchor alignment;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
@@ -87,7 +70,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
         [SerializeField] bool m_Interactable = true;
-        public Graphic targetGraphic;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public virtual bool IsInteractable() { return m_Interactable; }
@@ -116,13 +98,10 @@ namespace UnityEngine.UI
     public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-        public enum ToggleTransition { None, Fade }
 
         [SerializeField] bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public Graphic graphic;
         public ToggleGroup group;
-        public ToggleTransition toggleTransition;
 
         /// <summary>Setting a new value raises onValueChanged, as in uGUI.</summary>
         public bool isOn
@@ -212,15 +191,7 @@ namespace UnityEngine.UI
         public enum MovementType { Unrestricted, Elastic, Clamped }
 
         public RectTransform content;
-        public bool horizontal;
-        public bool vertical = true;
         public MovementType movementType = MovementType.Elastic;
-        public Vector2 normalizedPosition;
-        public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition.y = value; } }
     }
 }
 
-namespace UnityEngine
-{
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-}
