@@ -126,6 +126,25 @@ namespace Fenvilor.Tests
         }
 
         [Fact]
+        public void TheDepartureStationScrollsItsShownPassengersAndNoImageOfTheSharedUiMaterial()
+        {
+            using (var app = new App(Scenes.MortormanMode))
+            {
+                app.Do("wait 1");
+                var station = App.Field<goStationOperationBase>(Track, "_stationOperation");
+                GameObject shown = station.gameObject.FindDeep("PeopleGroupOut", true);
+                float x = shown.transform.localPosition.x;
+                station.Scroll(0.1f);
+                Assert.Equal(x + 100f, shown.transform.localPosition.x, 3);
+                station.StartPeopleAnimation();
+                Assert.True(shown.GetComponent<Animator>().GetBool("Lamp"));
+
+                Assert.Empty(App.Field<List<UnityEngine.UI.Image>>(station, "_imageList"));
+                Assert.Empty(App.Field<List<UnityEngine.UI.Image>>(App.Field<goUISpotIndicator>(Track, "_spotIndicator"), "_imageList"));
+            }
+        }
+
+        [Fact]
         public void StationNamesWalkBounceAndReverse()
         {
             var names = new List<StationName> { new StationName(), new StationName(), new StationName() };
@@ -145,6 +164,10 @@ namespace Fenvilor.Tests
             list.Last();
             Assert.True(list.IsLast());
             Assert.Same(names[2], list.Get());
+
+            var single = new StationNameList(new List<StationName> { names[0] });
+            single.Next();
+            Assert.Equal(0, single.Index);
         }
 
         [Fact]

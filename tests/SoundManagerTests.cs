@@ -93,6 +93,14 @@ namespace Fenvilor.Tests
                 app.Do("wait 0.6");
                 Assert.Equal(1, finished);
                 Assert.Equal(0, stopped);
+
+                // Paused twice, one restart plays it on to its end.
+                var paused = mgr.Play(SoundData.CreateSe(Clip("se1")), () => finished++);
+                mgr.Pause(paused);
+                mgr.Pause(paused);
+                mgr.Restart(paused);
+                app.Do("wait 0.8");
+                Assert.Equal(2, finished);
             }
         }
     }

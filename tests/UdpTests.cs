@@ -53,6 +53,29 @@ namespace Fenvilor.Tests
                 app.Do("tap Start", "wait 0.6");
                 Assert.Equal(2, train.Count(UdpHelper.CmdTransferStart));
                 Assert.NotSame(last, App.Picture("Image").EncodedBytes);
+
+                bool stopped = false;
+                UdpHelper.Instance.StopRecieve(() => stopped = true, null);
+                Assert.True(stopped);
+            }
+        }
+
+        [Fact]
+        public void LeavingTheScreenStopsTheFrameReceiver()
+        {
+            using (var train = new Train())
+            using (var app = new App("UdpTest", null, false, TrainHost))
+            {
+                app.Do("wait 0.5");
+                var receiver = UnityEngine.Object.FindObjectOfType<goUdpReceive>();
+                Assert.NotNull(receiver.GetJpgData(false));
+
+                // The train goes on streaming: nothing told it to stop.
+                UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Howto);
+                app.Do("wait 0.2");
+                byte[] last = receiver.GetJpgData(false);
+                app.Do("wait 0.6");
+                Assert.Same(last, receiver.GetJpgData(false));
             }
         }
 

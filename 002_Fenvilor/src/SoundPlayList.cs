@@ -153,7 +153,7 @@ public class SoundPlayList
 
     public void Stop()
     {
-        if (isPlaying) { return; }
+        if (!isPlaying) { return; }
         soundPlayerManager.StopAnnounce();
         isPlaying = false;
     }

@@ -78,7 +78,10 @@ public class StationNameList {
         if(current == null) {
             isReverse = !isReverse;
             current = fallback;
-            Next();
+            // A single station has no neighbour either way, so the cursor stays on it.
+            if(count > 1) {
+                Next();
+            }
         }
     }
 

@@ -116,9 +116,8 @@ public class TimeChangeManager
         // The component must be assigned before ActionGameTime and the callback hookup below,
         // which both go through it or its listeners.
         this.timeComponent = comp;
-        // Sunset is fixed at 21:00 on today's date; CheckHour compares the game time against it
-        // for exact equality, so both must share the same date and the game time must land on the
-        // hour exactly.
+        // Sunset is at 21:00; CheckHour compares the game time of day against it for exact
+        // equality, so the game time must land on the hour exactly.
         this.sunsetTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, SunsetTime, 0, 0);
         // The game clock starts at 13:00 today; with 30-minute steps it reaches 21:00 after 16
         // steps, about 80 real seconds at 5 seconds per step.
@@ -235,15 +234,15 @@ public class TimeChangeManager
             return;
         }
 
-        // Exact comparison: this matches only when the game time hits 21:00 on the starting date,
-        // so sunset fires once; a later day's 21:00 never matches.
-        if (this.gametime.CompareTo(this.sunsetTime) == 0 && !this.isSunset)
+        // Exact comparison of the time of day: this matches when the game time hits 21:00 on any
+        // day.
+        if (this.gametime.TimeOfDay.CompareTo(this.sunsetTime.TimeOfDay) == 0 && !this.isSunset)
         {
             this.timeComponent.SunsetStart();
             this.isSunset = true;
             return;
         }
-        else if (this.gametime.CompareTo(this.sunsetTime) != 0 && this.isSunset && this.isSunsetStartEnd &&
+        else if (this.gametime.TimeOfDay.CompareTo(this.sunsetTime.TimeOfDay) != 0 && this.isSunset && this.isSunsetStartEnd &&
              this.gametime.Hour == EveningTime)
         {
             //SunSetから暗くなる途中

@@ -31,13 +31,14 @@ public class UdpDtmfTest2Controller : MonoBehaviour {
 		DTMFHelper.Instance.Run();
 
 		UdpHelper.Instance.Connect (() => {
-			// Each packet is treated as one complete encoded image; errors are ignored.
+			// Each packet is treated as one complete encoded image; receive errors are ignored.
 			UdpHelper.Instance.StartRecieve((obj) =>{
 				texture.LoadImage(obj);
 				texture.Apply();
 			}, (ex) => {
 			});
 		}, (ex) => {
+			Debug.LogError(ex.Message);
 		});
 
 	}

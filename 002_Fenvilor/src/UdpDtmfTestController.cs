@@ -63,6 +63,14 @@ public class UdpDtmfTestController : MonoBehaviour
         }
     }
 
+	/// <summary>
+	/// Leaving the screen stops the receive thread and frees both ports.
+	/// </summary>
+	private void OnDestroy()
+	{
+		StopReceieve();
+	}
+
 	private void Update ()
     {
         if( isUdpRecieving)

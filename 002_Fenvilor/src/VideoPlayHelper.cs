@@ -203,8 +203,8 @@ public class VideoPlayHelper {
         }
 
         void StartUpdateCoroutine() {
-            // A second Play without Pause or Stop starts another loop and loses the handle to the
-            // first.
+            // A second Play without Pause or Stop ends the loop already running before the new one.
+            StopUpdateCoroutine();
             updateCoroutine = player.StartCoroutine(Update());
         }
 

@@ -128,8 +128,13 @@ public class VideoRecordManager
             // Clearing the start time lets CheckRecordTimer stamp the real start once recording is
             // active.
             this.movieStartTime = DateTime.MinValue;
-            this.videoRecordHelper.InitRecord();
-            this.AlertSE();
+            // A recorder that fails to open leaves the button, lamp and alert off.
+            flag = this.videoRecordHelper.InitRecord();
+            this.recView.IsOn = flag;
+            if (flag)
+            {
+                this.AlertSE();
+            }
         }
         else
         {

@@ -308,7 +308,11 @@ public class goDrivingScene : goSceneBase<goDrivingScene>
 				if(hit.transform.gameObject.name == "light00_image")
 				{
 					GameObject light01 = GameObject.Find("light01_image");
-					light01.SetActive(false);
+					// Find sees active objects only; a light already hidden is not found again.
+					if(light01 != null)
+					{
+						light01.SetActive(false);
+					}
 				}
 			}
 		}

@@ -46,6 +46,7 @@ public class goStationOperation00 : goStationOperationBase {
 		}
 		else{
 			_peopleObj.SetActive(false);
+			_peopleObj = GameObjectExtensions.FindDeep(gameObject,"PeopleGroupOut");
 		}
 
 		Image img = _windowObj.GetComponent<Image>();

@@ -43,6 +43,7 @@ public class goStationOperation01 : goStationOperationBase {
         }
         else{
             _peopleObj.SetActive(false);
+            _peopleObj = GameObjectExtensions.FindDeep(gameObject,"PeopleGroupOut");
         }
 
         Image img = _windowObj.GetComponent<Image>();

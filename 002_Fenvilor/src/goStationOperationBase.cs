@@ -22,10 +22,10 @@ public class goStationOperationBase : goBehaviourBase {
         Image[] imgArray = gameObject.GetComponentsInChildren<Image>();
 
         for(int i = 0;i < imgArray.Length;++i){
-            // Reading Image.material never gives null in UnityEngine.UI (it falls back to the
-            // default), so in practice every child Image is collected.
+            // Image.material falls back to the shared default material, which must not be
+            // scrolled, so only images with their own material are collected.
             Material mat = imgArray[i].material;
-            if(mat != null){
+            if(mat != imgArray[i].defaultMaterial){
                 _imageList.Add(imgArray[i]);
             }
         }

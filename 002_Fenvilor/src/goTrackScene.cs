@@ -1392,6 +1392,17 @@ public class goTrackScene : goSceneBase<goTrackScene>
 				updateEvent();
                 if (!goSingletonBehaviour<goFadeManager>.Instance.IsFading())
                 {
+                    // The event view is taken down and the track view put back, as after a spot.
+                    Destroy(_eventCanvasObj);
+                    _audioSource.Stop();
+                    _spotCameraObj.SetActive(false);
+                    _bgObj.SetActive(true);
+                    _railObj.SetActive(true);
+                    _trainCanvasObj.SetActive(true);
+                    _cameraObj.SetActive(true);
+                    _trainObj.transform.localPosition = Vector3.zero;
+                    _trainObj.transform.localScale = Vector3.one;
+                    _train.ResetAuto();
                     // Event 0 enters the tunnel map 17 and removes the trees. Event 5 restores the
                     // chosen map and replays the announcement.
                     if (_eventArg == 0)

@@ -36,11 +36,11 @@ public class goUISpotIndicator : goBehaviourBase {
 		// The name sprites are indexed by eSpot value, so the sheet order must match the enum.
 		_spotNameImageSpr = Resources.LoadAll<Sprite>("Texture/Spot/spot_name00");
 		Image[] images = gameObject.GetComponentsInChildren<Image>();
-		// Only images with a material are kept, because Scroll writes a texture offset to each
-		// material.
+		// Only images with their own material are kept, because Scroll writes a texture offset to
+		// each material and the shared default one must stay as it is.
 		for( int i=0; i<images.Length; i++) {
 			Material material = images[i].material;
-			if( material != null ) {
+			if( material != images[i].defaultMaterial ) {
 				_imageList.Add( images[i] );
 			}
 		}

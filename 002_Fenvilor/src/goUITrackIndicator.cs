@@ -368,6 +368,9 @@ public class goUITrackIndicator : goBehaviourBase
 					_rootObj = GameObjectExtensions.FindDeep(this.gameObject, "brake_root", true, false);
 					break;
 			}
+			if(_rootObj != null){
+				_rootObj.SetActive(true);
+			}
 
 			// Rebinds every per-mode widget; a mode whose root is missing keeps the previous
 			// mode's references.
@@ -462,6 +465,7 @@ public class goUITrackIndicator : goBehaviourBase
 	public void SetMsgNo(eMsgId msgId, int arg=0)
 	{
 		setSeqMsgNo(msgId);
+		_seqMsgEnd = false;
 		_seqArg = arg;
 		// The message object is chosen by eMsgId index into the msg_root children; None or Num are
 		// outside the list.

@@ -50,9 +50,21 @@ public class goUdpReceive : goBehaviourBase
         inited = true;
     }
 
+	/// <summary>
+	/// Closing the socket ends a Receive that is waiting, so the thread stops and frees the port.
+	/// </summary>
 	public void Abort()
 	{
 		running.Set(_syncObject, false);
+		if (_client != null)
+		{
+			_client.Close();
+		}
+	}
+
+	void OnDestroy()
+	{
+		Abort();
 	}
 	// 受信スレッド
 	private void receiveThread()
@@ -61,7 +73,7 @@ public class goUdpReceive : goBehaviourBase
 
         packet = new UdpPacket();
 
-        // Receive blocks, so clearing running only takes effect after the next packet arrives.
+        // Receive blocks until a packet arrives or Abort closes the socket.
         while (running.Get(_syncObject))
 		{
 			try
@@ -73,7 +85,11 @@ public class goUdpReceive : goBehaviourBase
 			}
 			catch (Exception e)
 			{
-				Debug.Log(e.ToString());
+				// A socket closed by Abort is no receive error.
+				if (running.Get(_syncObject))
+				{
+					Debug.Log(e.ToString());
+				}
 			}
 		}
 		_client.Close();

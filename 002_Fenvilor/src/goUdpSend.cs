@@ -181,9 +181,10 @@ public class goUdpSend : Framework.goBehaviourBase
                 {
                     try
                     {
-                        UdpClient udpSend = new UdpClient(LocalPort);
-                        udpSend.Send(data, data.Length, ep);
-                        udpSend.Close();
+                        using (UdpClient udpSend = new UdpClient(LocalPort))
+                        {
+                            udpSend.Send(data, data.Length, ep);
+                        }
                     }
                     catch (System.Exception e)
                     {
@@ -241,12 +242,13 @@ public class goUdpSend : Framework.goBehaviourBase
 
         try
         {
-            // A new client is bound to LocalPort for each packet and closed right after, freeing
-            // the port for the next send. If the port is taken, the error is logged and that
-            // packet is not sent.
-            UdpClient udpSend = new UdpClient(LocalPort);
-            udpSend.Send(data, data.Length, ep);
-            udpSend.Close();
+            // A new client is bound to LocalPort for each packet and closed right after, even when
+            // the send fails, freeing the port for the next send. If the port is taken, the error
+            // is logged and that packet is not sent.
+            using (UdpClient udpSend = new UdpClient(LocalPort))
+            {
+                udpSend.Send(data, data.Length, ep);
+            }
         }
         catch (System.Exception e)
         {
@@ -351,6 +353,12 @@ public class goUdpSend : Framework.goBehaviourBase
             return;
         }
 
+        // A repeat still running would go on sending the old movement command after this one.
+        if (mycoroutine != null)
+        {
+            StopCoroutine(mycoroutine);
+            mycoroutine = null;
+        }
         SendCmd();
     }
 

@@ -24,15 +24,20 @@ namespace UnityEngine.UI
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 
-        /// <summary>Never null: without its own material a graphic uses the shared default one.</summary>
-        public virtual Material material
+        /// <summary>The one material shared by every graphic without its own.</summary>
+        public virtual Material defaultMaterial
         {
             get
             {
-                if (m_Material != null) return m_Material;
                 if (s_DefaultMaterial == null) s_DefaultMaterial = new Material((Shader)null) { name = "Default UI Material" };
                 return s_DefaultMaterial;
             }
+        }
+
+        /// <summary>Never null: without its own material a graphic uses the shared default one.</summary>
+        public virtual Material material
+        {
+            get { return m_Material != null ? m_Material : defaultMaterial; }
             set { m_Material = value; }
         }
 

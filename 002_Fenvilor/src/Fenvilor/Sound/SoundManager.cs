@@ -147,9 +147,6 @@ namespace Fenvilor.Sound
             switch (data.PlaySoundType)
             {
                 case SoundType.BGM:
-                    // This is recorded before a player is chosen, so the name is set even when
-                    // null is returned below.
-                    playingBgmName = data.Clip.name;
                     // A new BGM takes over the player already holding BGM, whether playing, paused
                     // or fading. It replaces that sound without a fade and drops its completion
                     // listener. Only when there is none does it take an idle player.
@@ -157,6 +154,11 @@ namespace Fenvilor.Sound
                     if (player == null)
                     {
                         player = players.Find(a => !a.IsPlaying);
+                    }
+                    // The name is recorded only when a player takes the music.
+                    if (player != null)
+                    {
+                        playingBgmName = data.Clip.name;
                     }
                     break;
                 case SoundType.SE:

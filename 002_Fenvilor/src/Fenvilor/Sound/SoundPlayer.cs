@@ -258,7 +258,11 @@ namespace Fenvilor.Sound
                     // counts as playing.
                     player.completionListener();
                 }
-                player.playerState = new Waiting(player);
+                // A listener that started another sound on this player keeps it.
+                if (player.playerState == this)
+                {
+                    player.playerState = new Waiting(player);
+                }
             }
         }
 
@@ -274,6 +278,13 @@ namespace Fenvilor.Sound
                 : base(player)
             {
                 this.beforeState = before;
+            }
+
+            /// <summary>
+            /// Already paused: a second Pause keeps the state to return to.
+            /// </summary>
+            public override void Pause()
+            {
             }
 
             public override void Restart()

@@ -160,6 +160,11 @@ namespace Fenvilor.Udp
                 UdpHelper.Instance.ResetRecieveAction();
 
                 UdpHelper.Instance.ChangeState(CreateConnectedState(target));
+
+                if (onSuccess != null)
+                {
+                    onSuccess();
+                }
             }
 
             public override void SendCmd(byte cmd, int port, Action onSuccess, Action<Exception> onError)
