@@ -31,11 +31,12 @@ public class UdpDtmfTest2Controller : MonoBehaviour {
 		DTMFHelper.Instance.Run();
 
 		UdpHelper.Instance.Connect (() => {
-			// Each packet is treated as one complete encoded image; receive errors are ignored.
+			// Each packet is treated as one complete encoded image; errors are logged.
 			UdpHelper.Instance.StartRecieve((obj) =>{
 				texture.LoadImage(obj);
 				texture.Apply();
 			}, (ex) => {
+				Debug.LogError(ex.Message);
 			});
 		}, (ex) => {
 			Debug.LogError(ex.Message);

@@ -382,9 +382,8 @@ public class goTrain : goBehaviourBase {
 
 	//  目標車速計算
 	private float GetTSpeed(int gearRatio) {
-		// Integer division runs before the float conversion; with _actualSpeed 5 and ratio 1, this
-		// gives 2, not 2.5.
-		return gearRatio * _actualSpeed / MAX_GEAR;
+		// With _actualSpeed 5 and ratio 1, this gives 2.5.
+		return gearRatio * _actualSpeed / (float)MAX_GEAR;
 	}
 	//  高速化
 	public bool IsSpeedUp() {

@@ -79,6 +79,9 @@ public class goUISpotIndicator : goBehaviourBase {
 		// offset.
 		_spotImageObj.transform.localPosition = _defSpotImagePos;
 		_bgOfs = Vector2.zero;
+		foreach( Image image in _imageList ) {
+			image.material.SetTextureOffset( "_MainTex", _bgOfs );
+		}
 	}
 
 	protected Vector2 _bgOfs = Vector2.zero;

@@ -294,9 +294,10 @@ public class goUdpSend : Framework.goBehaviourBase
 
             try
             {
-                UdpClient udpSend = new UdpClient(LocalPort);
-                udpSend.Send(data, data.Length, endPoint);
-                udpSend.Close();
+                using (UdpClient udpSend = new UdpClient(LocalPort))
+                {
+                    udpSend.Send(data, data.Length, endPoint);
+                }
             }
             catch (System.Exception e)
             {
