@@ -88,8 +88,8 @@ public class ControlModeController : MonoBehaviour
 
 		#if UNITY_ANDROID
 		if (OSVersion.Version () >= 5) { //android 5.0 or later
-			using (AndroidJavaClass args = new AndroidJavaClass ("jp.co.evnetec.plarailwifi.lib.RecordAlert")) {
-				args.CallStatic ("AlertLoad");
+			using (AndroidJavaClass jc = new AndroidJavaClass ("jp.co.evnetec.plarailwifi.lib.RecordAlert")) {
+				jc.CallStatic ("AlertLoad");
 			}
 		}
 		#endif

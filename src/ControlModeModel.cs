@@ -193,7 +193,7 @@ public class ControlModeModel
         GameObject particleComp = GameObject.Find("ParticleObject").gameObject;
 
         //タイムフィルタ用コンポーネント取得
-        GameObject timeFilterObj1 = GameObject.Find("TimeFilterObject").gameObject;
+        GameObject timeFilterObj = GameObject.Find("TimeFilterObject").gameObject;
 
         //入力manager
         this.inputManager = new ControllModeInputManager();
@@ -203,9 +203,9 @@ public class ControlModeModel
         this.inputManager.ActionSleepCheckerStart += this.StartSleepCheck;
 
         //フラグ管理manager
-        this.dreamManager = new DreamDoorManager(particleComp, timeFilterObj1);
+        this.dreamManager = new DreamDoorManager(particleComp, timeFilterObj);
         this.weatherManager = new WeatherManager(particleComp.GetComponent<WeatherComponent>(), this.inputManager);
-        this.timeManager = new TimeChangeManager(timeFilterObj1.GetComponent<TimeFilterComponent>());
+        this.timeManager = new TimeChangeManager(timeFilterObj.GetComponent<TimeFilterComponent>());
         this.meterManager = new SpeedMeterManager();
         this.recordManager = new VideoRecordManager();
 

@@ -45,9 +45,9 @@ public class DateTimeNist
                     }
 
                     Debug.Log("NICT html = " + strResult);
-                    GetJson redmineProject = JsonUtility.FromJson<GetJson>(strResult);
+                    TimeJson timeJson = JsonUtility.FromJson<TimeJson>(strResult);
 
-                    returnDateTime = UnixTimeToDateTime(redmineProject.st);
+                    returnDateTime = UnixTimeToDateTime(timeJson.st);
 
                 }
 
@@ -72,7 +72,7 @@ public class DateTimeNist
 
     }
 
-    private class GetJson
+    private class TimeJson
     {
         public double st;
     }

@@ -30,14 +30,14 @@ public class Item : UIBehaviour
         
         // Needs at least 8 characters, or Substring throws. The first eight are read as yyyyMMdd
         // and shown as yyyy/MM/dd.
-        var pTN = text.Substring(0, 4) + "/" + text.Substring(4, 2) + "/" + text.Substring(6, 2);
+        var label = text.Substring(0, 4) + "/" + text.Substring(4, 2) + "/" + text.Substring(6, 2);
         // A name with a dot needs at least 14 characters; characters 8 to 13 become HH:mm:ss.
         if (text.Contains("."))
         {
-            string tempKara = " " + text.Substring(8, 2) + ":" + text.Substring(10, 2) + ":" + text.Substring(12, 2);
-            pTN += tempKara;
+            string time = " " + text.Substring(8, 2) + ":" + text.Substring(10, 2) + ":" + text.Substring(12, 2);
+            label += time;
         }
-        uiText.text = pTN;
+        uiText.text = label;
     }
 
     public void UpdateItem(string text, bool isOn)

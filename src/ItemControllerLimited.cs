@@ -52,11 +52,11 @@ public class ItemControllerLimited : UIBehaviour,IInfiniteScrollSetup
         
     }
 
-    public void OnUpdateItem(int itemCount, GameObject obj)
+    public void OnUpdateItem(int itemIndex, GameObject obj)
     {
         // A row outside the list, or any row before SetItemList, is hidden rather than indexing
         // past the list.
-        if (itemCount >= max || itemCount < 0 || itemNameList == null)
+        if (itemIndex >= max || itemIndex < 0 || itemNameList == null)
         {
             obj.SetActive(false);
             return;
@@ -66,14 +66,14 @@ public class ItemControllerLimited : UIBehaviour,IInfiniteScrollSetup
 
         if (controller == null)
         {
-            script.UpdateItem(itemNameList[itemCount]);
+            script.UpdateItem(itemNameList[itemIndex]);
         }
         else
         {
-            Debug.Log("isToggleON = " + IsToggleOn(itemNameList[itemCount]) + "    name:" + itemNameList[itemCount] + "  count:" + itemCount);
+            Debug.Log("isToggleON = " + IsToggleOn(itemNameList[itemIndex]) + "    name:" + itemNameList[itemIndex] + "  count:" + itemIndex);
             // Rows are reused for different names, so the toggle is set again from the
             // controller's delete list each time.
-            script.UpdateItem(itemNameList[itemCount], IsToggleOn(itemNameList[itemCount]));
+            script.UpdateItem(itemNameList[itemIndex], IsToggleOn(itemNameList[itemIndex]));
 
         }
     }

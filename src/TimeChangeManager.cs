@@ -163,10 +163,10 @@ public class TimeChangeManager
         // The timer resets to zero rather than subtracting the interval, so any time past 5
         // seconds in the triggering frame is dropped.
         this.timer = 0;
-        var overTenMinutes = new TimeSpan(0, AddGameTimeMinutes, 0);
+        var gameTimeStep = new TimeSpan(0, AddGameTimeMinutes, 0);
         // Each step adds AddGameTimeMinutes (30) minutes, so one game hour passes every 10 real
         // seconds.
-        this.gametime += overTenMinutes;
+        this.gametime += gameTimeStep;
     }
 
     /// <summary>

@@ -210,12 +210,12 @@ public class UdpDtmfTestController : MonoBehaviour
 
     public bool IsJpgChange()
     {
-        bool taMFlag = false;
+        bool change = false;
         lock (_syncObject)
         {
-            taMFlag = _jpgChange;
+            change = _jpgChange;
         }
-        return taMFlag;
+        return change;
     }
 
     /// <summary>

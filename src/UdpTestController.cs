@@ -15,7 +15,7 @@ public class UdpTestController : MonoBehaviour
     [SerializeField]
     private RawImage image;
     private Texture2D texture;
-    private UdpClient sender1;
+    private UdpClient sender;
 
     private void Awake()
     {
@@ -38,8 +38,8 @@ public class UdpTestController : MonoBehaviour
     /// </summary>
     private void SendCameraTransferStart()
     {
-        sender1 = new UdpClient(13398);
-        Thread _sender = new Thread(() =>
+        sender = new UdpClient(13398);
+        Thread senderThread = new Thread(() =>
         {
             var endPoint = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("FENVILOR_TRAIN_HOST") ?? "192.168.123.1"), 30864);
             //transfer start
@@ -48,17 +48,17 @@ public class UdpTestController : MonoBehaviour
             {
                 for (int i = 0; i < 1; i++)
                 {
-                    sender1.Send(sstart, sstart.Length, endPoint);
+                    sender.Send(sstart, sstart.Length, endPoint);
                 }
-                sender1.Close();
-                sender1 = null;
+                sender.Close();
+                sender = null;
             }
             catch (Exception ex)
             {
                 Debug.LogError(ex.Message);
             }
         });
-        _sender.Start();
+        senderThread.Start();
     }
 
     public void OnClickCameraA()

@@ -1914,14 +1914,14 @@ public class goTrackScene : goSceneBase<goTrackScene>
             anchor = anchor + 3;
         }
 
-        Mesh my_Mesh = new Mesh();
-        my_Mesh.vertices = tempVertices;
-        my_Mesh.uv = tempUvs;
-        my_Mesh.triangles = tempTriangles;
-        my_Mesh.RecalculateNormals();
-        my_Mesh.RecalculateBounds();
+        Mesh mesh = new Mesh();
+        mesh.vertices = tempVertices;
+        mesh.uv = tempUvs;
+        mesh.triangles = tempTriangles;
+        mesh.RecalculateNormals();
+        mesh.RecalculateBounds();
 
-        return my_Mesh;
+        return mesh;
     }
 
     public void PlayDtmf2()

@@ -355,10 +355,10 @@ public class goUdpSend : Framework.goBehaviourBase
         }
 
         // A repeat still running would go on sending the old movement command after this one.
-        if (mycoroutine != null)
+        if (repeatCoroutine != null)
         {
-            StopCoroutine(mycoroutine);
-            mycoroutine = null;
+            StopCoroutine(repeatCoroutine);
+            repeatCoroutine = null;
         }
         SendCmd();
     }
@@ -374,10 +374,10 @@ public class goUdpSend : Framework.goBehaviourBase
 
         // Only the first command is sent now and the rest stay queued for later calls. Movement
         // commands are not repeated on this path.
-        if (mycoroutine != null)
+        if (repeatCoroutine != null)
         {
-            StopCoroutine(mycoroutine);
-            mycoroutine = null;
+            StopCoroutine(repeatCoroutine);
+            repeatCoroutine = null;
         }
         SendCmd();
     }
@@ -404,15 +404,15 @@ public class goUdpSend : Framework.goBehaviourBase
         }
 
         // A repeat already in progress is cut short before the new one starts.
-        if (mycoroutine != null)
+        if (repeatCoroutine != null)
         {
-            StopCoroutine(mycoroutine);
+            StopCoroutine(repeatCoroutine);
         }
 
-        mycoroutine = StartCoroutine(SendCmdCoroutine());
+        repeatCoroutine = StartCoroutine(SendCmdCoroutine());
 
         return true;
     }
 
-    Coroutine mycoroutine;
+    Coroutine repeatCoroutine;
 }
