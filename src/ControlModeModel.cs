@@ -83,9 +83,8 @@ public class ControlModeModel
     /// </summary>
     public event Action OnClosedSleepPopup
     {
-        // Same as +=; combines the handler into the multicast delegate.
-        add { this.OncloseSleepPopup = (Action)Delegate.Combine(this.OncloseSleepPopup, value); }
-        remove { this.OncloseSleepPopup = (Action)Delegate.Remove(this.OncloseSleepPopup, value); }
+        add { this.OncloseSleepPopup += value; }
+        remove { this.OncloseSleepPopup -= value; }
     }
 
     /// <summary>

@@ -252,8 +252,7 @@ public class ControlModeOptionController : MonoBehaviour {
 			// Being on the internet is handled the same as no connection, because only a link to
 			// the toy counts. The cancel button continues with the WifiConnect switch set to 0.
 			case WiFiManager.WiFiStatus.ConnectedInternet:
-				DialogComponent dialog = null;
-				dialog = DialogComponent.Show("WiFi", "プラレールに接続されていません。端末設定を開きますか？",
+				DialogComponent.Show("WiFi", "プラレールに接続されていません。端末設定を開きますか？",
 					() => {
 						OpenSettingAppHelper.Open();
 					},

@@ -145,14 +145,12 @@ public class PlayerData
     public int GetPlayMovieIndex()
     {
         // -1 means no index has been stored.
-        int index = PlayerPrefs.GetInt(PlayMovieIndex, -1);
-        return index;
+        return PlayerPrefs.GetInt(PlayMovieIndex, -1);
     }
 
     public int GetWifiConnect()
     {
-        int ssid = PlayerPrefs.GetInt(WifiConnect, 0);
-        return ssid;
+        return PlayerPrefs.GetInt(WifiConnect, 0);
     }
 
 

@@ -196,7 +196,6 @@ public class UdpDtmfTestController : MonoBehaviour
     /// </summary>
     public byte[] GetJpgData(bool jpgGet = true)
     {
-        byte[] data = null;
         lock (_syncObject)
         {
             if (_jpgData != null)
@@ -205,7 +204,7 @@ public class UdpDtmfTestController : MonoBehaviour
                 return _jpgData;
             }
         }
-        return data;
+        return null;
     }
 
     public bool IsJpgChange()

@@ -316,9 +316,7 @@ public class VideoModel {
 	public void DeleteVideo()
 	{
 
-        DialogComponent dialogComponent = null;
-
-        dialogComponent = DialogComponent.ShowVideoDelete("確認", "選択した動画ファイルを削除しますか？",
+        DialogComponent.ShowVideoDelete("確認", "選択した動画ファイルを削除しますか？",
 		delegate()
 		{
 			// Paths are resolved through recordFilePath, so this must run while it still points at
@@ -423,9 +421,6 @@ public class VideoModel {
 	/// </summary>
 	private void SetDeleteBtnEnable(bool flag)
     {
-		Image image = this.deleteBtn.GetComponent<Image>();
-		Sprite spr = image.sprite;
-
 		this.deleteBtn.GetComponent<Button> ().enabled = flag;
 
 		if (flag) {

@@ -26,7 +26,7 @@ public class goTTreeObj : goTrackObjBase
         int bgNo = goSingletonBehaviour<goPlayerData>.Instance.GetBgNo();
         Texture tex =  _trackObjManager.GetBgObjTexture(bgNo);
         
-        if(tex!=(Texture)null){
+        if(tex!=null){
             _model.SetTexture("_MultipleTexture",tex);
         }
 

@@ -150,7 +150,7 @@ public class goTrackObjManager : goBehaviourBase {
             // has a texture.
             for (int i = -1; i < 12; ++i) {
                 Vector3 vec = new Vector3(0,0,FIELD_WIDTH * i);
-                if(tex!=(Texture)null){
+                if(tex!=null){
                     vec.x = 30.0f;
                     CreateTrackObjData(eTrackObjKind.Tree,vec);
                     vec.x = -30.0f;
@@ -286,7 +286,7 @@ public class goTrackObjManager : goBehaviourBase {
             break;
         }
         // Kind None or Num creates nothing, and the record stays inactive.
-        if(obj!=(GameObject)null){
+        if(obj!=null){
             obj.transform.SetParent(_rootGameObj[(int)data._Kind].transform);
             trackObj.SetTrackObjManager(this);
             trackObj.SetTrackObjData(data);
@@ -331,7 +331,7 @@ public class goTrackObjManager : goBehaviourBase {
     /// Removes the record as well, so the slot is gone for good and is not rebuilt.
     /// </summary>
     private void deleteTrackObj(TrackObjData data){
-        if(data._Obj!=(GameObject)null){
+        if(data._Obj!=null){
             Destroy(data._Obj);
         }
         _trackObjDataList.Remove(data);

@@ -12,7 +12,7 @@ public class goUIEventIndicator : goBehaviourBase {
 
 	public void Start() {
 		// A missing "bg_image" child or Image component throws here.
-		GameObject bgObj = gameObject.gameObject.FindDeep("bg_image", false, false);
+		GameObject bgObj = gameObject.FindDeep("bg_image", false, false);
 		Image image = bgObj.GetComponent<Image>();
 		int t = goSingletonBehaviour<goPlayerData>.Instance.GetTimeZone();
 		// Time zones other than these three keep the sprite set in the scene.

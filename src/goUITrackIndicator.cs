@@ -212,7 +212,7 @@ public class goUITrackIndicator : goBehaviourBase
 			_lampImage.sprite = _lampImageSpr[_lampIndex];
 
 			// アニメーションθ
-			float rot = (float)_lampIndex * 45f - _brakeAngle;
+			float rot = _lampIndex * 45f - _brakeAngle;
 			if(rot != 0f){
 				if(rot > 0){
 					_brakeAngle = Mathf.Clamp(_brakeAngle + 6f, 0f, 90f);

@@ -167,8 +167,6 @@ public class goUdpReceive : goBehaviourBase
 
 	public byte[] GetJpgData(bool jpgGet=true)
 	{
-		byte[] data = null;
-
 		lock (_syncObject)
 		{
 			if (_jpgData != null) {
@@ -182,7 +180,7 @@ public class goUdpReceive : goBehaviourBase
 			}
 		}
 
-		return data;
+		return null;
 	}
 
 	public bool IsJpgChange()
