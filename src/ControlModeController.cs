@@ -309,7 +309,7 @@ public class ControlModeController : MonoBehaviour
 		}
 
 		// レバー位置を変更
-		controlModel.ChangeLeverValue (2, false);
+		controlModel.ChangeLeverValue (ControlModeModel.GearValueStop, false);
 
 		// オブジェクトを破棄する
 		Destroy (dialogObj);

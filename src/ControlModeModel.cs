@@ -742,11 +742,11 @@ public class ControlModeModel
         if (pause == true)
         {
             // When paused the train is stopped, recording closed and the link dropped, in that
-            // order, then listeners are told the lever is on stop (2).
+            // order, then listeners are told the lever is on stop.
             this.inputManager.ChangeGearToStop();
             this.RecMovieStop();
             UdpHelper.Instance.Disconnect(null, null);
-            this.InvokeLeverChange(2);
+            this.InvokeLeverChange(GearValueStop);
         }
         else
         {

@@ -121,7 +121,7 @@ public class TimeChangeManager
         this.sunsetTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, SunsetTime, 0, 0);
         // The game clock starts at 13:00 today; with 30-minute steps it reaches 21:00 after 16
         // steps, about 80 real seconds at 5 seconds per step.
-        this.gametime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 13, 0, 0);
+        this.gametime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DayTime, 0, 0);
         // Publishes the starting time-of-day label once, before any Update runs.
         this.ActionGameTime();
         // Set with "=" rather than "+=", so this manager replaces any earlier handler on the

@@ -41,9 +41,9 @@ public class UdpTestController : MonoBehaviour
         sender = new UdpClient(13398);
         Thread senderThread = new Thread(() =>
         {
-            var endPoint = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("FENVILOR_TRAIN_HOST") ?? "192.168.123.1"), 30864);
+            var endPoint = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("FENVILOR_TRAIN_HOST") ?? "192.168.123.1"), UdpHelper.DefaultPort);
             //transfer start
-            byte[] sstart = new byte[] { 0x42, 0x76 };
+            byte[] sstart = new byte[] { 0x42, UdpHelper.CmdTransferStart };
             try
             {
                 for (int i = 0; i < 1; i++)

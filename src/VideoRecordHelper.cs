@@ -9,7 +9,7 @@ using UnityEngine;
 /// recording starts and stops.
 /// </summary>
 public class VideoRecordHelper {
-    private const int writePort = 30864;
+    private const int writePort = UdpHelper.DefaultPort;
     private AndroidJavaObject recorder;
     private bool isRecording;
 

@@ -202,11 +202,10 @@ public class goDrivingScene : goSceneBase<goDrivingScene>
 			_seqStep++;
 			break;
 		case 1:
-			// Explicit 0 rather than the default -1, so each setting is forced to its first value
-			// instead of being toggled.
-			SetCameraType(0);
-			SetTimeZone(0);
-			SetWeather(0);
+			// Each setting is forced to its first value, not toggled as the default -1 would.
+			SetCameraType((int)eCameraType.Driver);
+			SetTimeZone((int)eTimeZone.None);
+			SetWeather((int)eWeather.MostlySunny);
 			_cockpitIndicator.SetTime(_dateTime);
 			// フェードイン
 			Framework.goFadeManager.Instance.FadeIn(0.5f);

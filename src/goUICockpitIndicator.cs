@@ -145,14 +145,13 @@ public class goUICockpitIndicator: goBehaviourBase
   public void SetLight(bool enable)
   {
     if (enable) {
-		// Slots 0 and 1 are light00_image and light01_image by enum order.
-		_object[0].SetActive(true);
-		_object[1].SetActive(true);
+		_object[(int)eUIObject.light00_image].SetActive(true);
+		_object[(int)eUIObject.light01_image].SetActive(true);
     }
     else
     {
-		_object[0].SetActive(false);
-		_object[1].SetActive(false);
+		_object[(int)eUIObject.light00_image].SetActive(false);
+		_object[(int)eUIObject.light01_image].SetActive(false);
     }
     _lightEnable = enable;
   }
@@ -160,8 +159,7 @@ public class goUICockpitIndicator: goBehaviourBase
 
   public void SetTime(DateTime dateTime)
   {
-	// Slot 12 is time_text; reordering eUIObject breaks this.
-	Text text = this._object [12].GetComponent<Text>();
+	Text text = this._object [(int)eUIObject.time_text].GetComponent<Text>();
 	text.text = dateTime.ToString ("HH:mm:ss");
   }
 }
