@@ -44,7 +44,6 @@ public class goUICockpitIndicator: goBehaviourBase
 
 	for(int i = 0 ; i < arrEnumAry.Length ; i++)
 	{
-		object arrEnumObj = arrEnumAry.GetValue(i);
 		GameObject tmp = _object[i];
 
 		switch((eUIObject)i)

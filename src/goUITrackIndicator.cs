@@ -263,8 +263,8 @@ public class goUITrackIndicator : goBehaviourBase
 		// マスコンランプ
 		if(_masconImageObj != null && _masconImage != null){
 			if(_masconIndex != -1){
-				int idx2 = Mathf.Clamp(2-_masconIndex, 0, 2);
-				_masconImage.sprite = _masconImageSpr[idx2];
+				int spriteIndex = Mathf.Clamp(2-_masconIndex, 0, 2);
+				_masconImage.sprite = _masconImageSpr[spriteIndex];
 				_masconImageObj.SetActive(true);
 			}else{
 				_masconImageObj.SetActive(false);
