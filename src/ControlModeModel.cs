@@ -76,15 +76,15 @@ public class ControlModeModel
     /// <summary>
     /// 寝ているポップアップのActionEventHandler.
     /// </summary>
-    private Action OncloseSleepPopup;
+    private Action actionClosedSleepPopup;
 
     /// <summary>
     /// 寝ているポップアップのActionListener.
     /// </summary>
     public event Action OnClosedSleepPopup
     {
-        add { this.OncloseSleepPopup += value; }
-        remove { this.OncloseSleepPopup -= value; }
+        add { this.actionClosedSleepPopup += value; }
+        remove { this.actionClosedSleepPopup -= value; }
     }
 
     /// <summary>
@@ -726,9 +726,9 @@ public class ControlModeModel
                 this.RecMovieStop();
 
                 //アプリを寝かせる
-                if (this.OncloseSleepPopup != null)
+                if (this.actionClosedSleepPopup != null)
                 {
-                    this.OncloseSleepPopup();
+                    this.actionClosedSleepPopup();
                 }
             });
     }
